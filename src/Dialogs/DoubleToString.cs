@@ -1,0 +1,33 @@
+using System;
+using System.Globalization;
+using System.Text;
+using System.Windows.Data;
+using Tumbleweed.Converters;
+
+namespace Tumbleweed.Dialogs
+{
+    [ValueConversion(
+      typeof(double),
+      typeof(string)
+      )]
+    class DoubleToString : IValueConverter
+    {
+        public static DoubleToString Instance
+        {
+            get;
+            private set;
+        } = new DoubleToString();
+        /// <summary>
+        /// Uses the current thread culture, not the binding culture. A null value throws.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value.ToString();
+        }
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            // Divides by 100, so percent text becomes a scale, e.g. "150" becomes 1.5.
+            return double.Parse((string)FloatingPointNumberStringConverter.Instance.Convert(value, null, null, culture), culture.NumberFormat) / 100;
+        }
+    }
+}

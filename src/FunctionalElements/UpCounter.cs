@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using Tumbleweed.Helpers.Bytecode;
+using Tumbleweed.ViewModels;
+
+namespace Tumbleweed.FunctionalElements
+{
+    internal sealed class UpCounter : FunctionalElement
+    {
+        public static string TypeNameForLibrary => @"Счётчик вверх";
+        public static string TypeNameForPropertiesDialogTitle => @"Счётчик вверх";
+        public static string HelpTopic => @"schyetchik_vverkh.htm";
+
+        public override FunctionID FunctionID => FunctionID.UpCounter;
+
+        public UpCounter(DiagramUpCounterViewModel parent) : base(parent)
+        {
+        }
+
+        /// <summary>
+        /// Inputs are written as 0, 2, 1 because the device expects a different order from the
+        /// connectors.
+        /// </summary>
+        public override void ToBytecode(Bytecode bytecode, IList<FunctionArgument> functionArguments)
+        {
+            base.ToBytecode(bytecode, functionArguments);
+            bytecode.Add(functionArguments[0]);
+            bytecode.Add(functionArguments[2]);
+            bytecode.Add(functionArguments[1]);
+            // The zero int is the count result, and the two false bytes are the initial threshold
+            // outputs.
+            bytecode.Add(0); // результат
+            bytecode.AddAsByte(false); // > 1
+            bytecode.AddAsByte(false); // > 2
+        }
+    }
+}

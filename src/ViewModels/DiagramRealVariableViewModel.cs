@@ -1,0 +1,49 @@
+using System.Xml.Linq;
+
+using Tumbleweed.FunctionalElements;
+using Tumbleweed.Helpers;
+
+namespace Tumbleweed.ViewModels
+{
+    sealed class DiagramRealVariableViewModel : DiagramVariableViewModel
+    {
+        const string ItemName = "RealVariable";
+
+        public DiagramRealVariableViewModel(DiagramViewModel parentDiagram)
+             : base(parentDiagram)
+        {
+        }
+
+        public override FunctionalElement.DataType GetConnectorDataType(ConnectorViewModel.ConnectorType type, int index)
+        {
+            return FunctionalElement.DataType.Real;
+        }
+
+        public override XElement ToXElement()
+        {
+            XElement xelement = new XElement(ItemName);
+            return base.ToXElement(xelement);
+        }
+
+        /// <summary>
+        /// Copies the Real input into the bytecode variable whose 16-bit index follows the input.
+        /// </summary>
+        public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
+        {
+            ++offset;   // datatype, let's assume that it is always should be Real
+            string stringInputValue = GetInputValue(bytecode, ref offset);
+            int variableIndex = (int)bytecode.ToUInt16(ref offset);
+
+            bytecode.SetVariableValue(variableIndex, 
+                float.Parse(stringInputValue, System.Threading.Thread.CurrentThread.CurrentUICulture));
+
+            return offset;
+        }
+
+        public override string GetOutputValue(Bytecode bytecode, int offset, int outputIndex)
+        {
+            // A variable block has no output of its own to show.
+            return "0";
+        }
+    }
+}
