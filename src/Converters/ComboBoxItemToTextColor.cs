@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
 using Tumbleweed.Dialogs;
-using Tumbleweed.ViewModels.SignalListViewModel;
+using static Tumbleweed.ViewModels.SignalListViewModel;
 
 namespace Tumbleweed.Converters {
     /// <summary>

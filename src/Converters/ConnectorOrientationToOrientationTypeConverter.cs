@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Tumbleweed.Controls.ConnectorControl;
+using static Tumbleweed.Controls.ConnectorControl;
 using Tumbleweed.ViewModels;
 
 namespace Tumbleweed.Converters {

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Windows.Data;
 using Tumbleweed.FunctionalElements;
 using Tumbleweed.ViewModels;
-using Tumbleweed.ViewModels.SignalListViewModel;
+using static Tumbleweed.ViewModels.SignalListViewModel;
 
 namespace Tumbleweed.Converters {
     /// <summary>
@@ -21,13 +21,13 @@ namespace Tumbleweed.Converters {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
             string name = string.Empty;
             if ((string)parameter == "SignalName") {
-                Signal correspondingElement = SignalListViewModel.GetSignalByElementIndex((int)value);
+                SignalListViewModel.Signal correspondingElement = SignalListViewModel.GetSignalByElementIndex((int)value);
                 if (correspondingElement != null) {
                     // A null name becomes empty, so the label never shows null.
                     name = correspondingElement.Name ?? "";
                 }
             } else if ((string)parameter == "FullSignalName") {
-                Signal correspondingElement = SignalListViewModel.GetSignalByElementIndex((int)value);
+                SignalListViewModel.Signal correspondingElement = SignalListViewModel.GetSignalByElementIndex((int)value);
                 if (correspondingElement != null) {
                     // No null guard here, so a missing group gives a leading dot, for example
                     // ".Name".

@@ -37,9 +37,9 @@ namespace Tumbleweed.Converters
 
             Visibility result = Visibility.Hidden;
 
-            // Visible only for Boolean data when the mode is not Decimal; every other combination
+            // Visible only for Boolean data when the mode is not Editing; every other combination
             // stays Hidden.
-            if ((mode != TypeOfOperationMode.Decimal) && (dataType == FunctionalElement.DataType.Boolean))
+            if ((mode != TypeOfOperationMode.Editing) && (dataType == FunctionalElement.DataType.Boolean))
                 result = Visibility.Visible;
 
             return result;

@@ -6,7 +6,7 @@ using Tumbleweed.ViewModels;
 
 namespace Tumbleweed.Converters {
     /// <summary>
-    /// Hides the text only in the IsNotStarted mode; every other mode shows it. Hidden keeps the
+    /// Hides the text only in the Editing mode; every other mode shows it. Hidden keeps the
     /// layout space, so nothing shifts when the mode changes.
     /// </summary>
     [ValueConversion(typeof(TypeOfOperationMode), typeof(Visibility))]
@@ -19,7 +19,7 @@ namespace Tumbleweed.Converters {
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
             // The unboxing cast throws if the binding delivers null or a value of another type.
-            return (TypeOfOperationMode)value == TypeOfOperationMode.IsNotStarted
+            return (TypeOfOperationMode)value == TypeOfOperationMode.Editing
                 ? Visibility.Hidden : Visibility.Visible;
         }
 

@@ -1,4 +1,4 @@
-using Tumbleweed.Helpers.Bytecode;
+using static Tumbleweed.Helpers.Bytecode;
 using Tumbleweed.ViewModels;
 
 namespace Tumbleweed.FunctionalElements

@@ -13,7 +13,16 @@ namespace Tumbleweed.FunctionalElements
     {
         protected const int InvalidIndexForBytecode = -1;
 
-        public enum DataType { Unknown = 0, Boolean = 1, Integer = 2, Real = 3 };
+        public enum DataType { Unknown = 0, Boolean = 1, Integer = 2, Real = 3, Function = 4 };
+
+        /// <summary>
+        /// Two input references in an element record, 6 bytes each as Bytecode.Add(FunctionArgument)
+        /// writes them.
+        /// </summary>
+        public static class StatesOfReferences
+        {
+            public static int SizeOf() => 2 * 6;
+        }
 
         public class FunctionArgument
         {

@@ -1,5 +1,5 @@
 using System.Xml.Linq;
-using Tumbleweed.Helpers.Bytecode;
+using static Tumbleweed.Helpers.Bytecode;
 using Tumbleweed.ViewModels;
 
 namespace Tumbleweed.FunctionalElements

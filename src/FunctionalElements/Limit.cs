@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Tumbleweed.ViewModels;
-using Tumbleweed.Helpers.Bytecode;
+using Tumbleweed.Helpers;
+using static Tumbleweed.Helpers.Bytecode;
 
 namespace Tumbleweed.FunctionalElements
 {

@@ -1,5 +1,5 @@
 using System;
-using Tumbleweed.Helpers.Bytecode;
+using static Tumbleweed.Helpers.Bytecode;
 using Tumbleweed.ViewModels;
 using System.Threading;
 using Tumbleweed.Converters;

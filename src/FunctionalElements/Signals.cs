@@ -1,4 +1,5 @@
 using System.Xml.Linq;
+using Tumbleweed.Helpers;
 using Tumbleweed.ViewModels;
 
 namespace Tumbleweed.FunctionalElements

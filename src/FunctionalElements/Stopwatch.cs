@@ -1,5 +1,6 @@
 using System.Collections.Generic;
-using Tumbleweed.Helpers.Bytecode;
+using Tumbleweed.Helpers;
+using static Tumbleweed.Helpers.Bytecode;
 using Tumbleweed.ViewModels;
 
 namespace Tumbleweed.FunctionalElements

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Linq;
 using Tumbleweed.Helpers;
-using Tumbleweed.Helpers.Bytecode;
+using static Tumbleweed.Helpers.Bytecode;
 using Tumbleweed.ViewModels;
 
 namespace Tumbleweed.FunctionalElements

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using Tumbleweed.Helpers.Bytecode;
+using Tumbleweed.Helpers;
+using static Tumbleweed.Helpers.Bytecode;
 using Tumbleweed.ViewModels;
 
 namespace Tumbleweed.FunctionalElements

@@ -616,7 +616,8 @@ namespace Tumbleweed.Helpers
 
         /// <summary>
         /// Out-of-range IDs are ignored silently. The header CRCs are left as they were. Example:
-        /// the bool count sits at 36-37, so bool 2 is at 38 + 2 = 40.
+        /// the bool count sits at 36-37, so bool 2 is at 38 + 2 = 40. The skips below read a count
+        /// before adding offset, so the 2 bytes the read advanced are kept.
         /// </summary>
         public void SetVariableValue(int variableID, Boolean value)
         {
@@ -631,7 +632,7 @@ namespace Tumbleweed.Helpers
         public void SetVariableValue(int variableID, Int32 value)
         {
             int offset = Bytecode.OffsetOfBytecodeHash + Bytecode.SizeOfBytecodeHash;
-            offset += ToUInt16(ref offset);
+            offset = ToUInt16(ref offset) + offset;
 
             if (variableID < ToUInt16(ref offset)) {
                 offset += variableID * 4;
@@ -642,8 +643,8 @@ namespace Tumbleweed.Helpers
         public void SetVariableValue(int variableID, float value)
         {
             int offset = Bytecode.OffsetOfBytecodeHash + Bytecode.SizeOfBytecodeHash;
-            offset += ToUInt16(ref offset);
-            offset += ToUInt16(ref offset) * 4;
+            offset = ToUInt16(ref offset) + offset;
+            offset = ToUInt16(ref offset) * 4 + offset;
 
             if (variableID < ToUInt16(ref offset)) {
                 offset += variableID * 4;
@@ -675,7 +676,7 @@ namespace Tumbleweed.Helpers
             Int32 value = 0;
 
             int offset = Bytecode.OffsetOfBytecodeHash + Bytecode.SizeOfBytecodeHash;
-            offset += ToUInt16(ref offset);
+            offset = ToUInt16(ref offset) + offset;
             if (variableID < ToUInt16(ref offset)) {
                 offset += variableID * 4;
                 value = ToInt32(ref offset);
@@ -689,8 +690,8 @@ namespace Tumbleweed.Helpers
             float value = 0;
 
             int offset = Bytecode.OffsetOfBytecodeHash + Bytecode.SizeOfBytecodeHash;
-            offset += ToUInt16(ref offset);
-            offset += ToUInt16(ref offset) * 4;
+            offset = ToUInt16(ref offset) + offset;
+            offset = ToUInt16(ref offset) * 4 + offset;
             if (variableID < ToUInt16(ref offset)) {
                 offset += variableID * 4;
                 value = ToFloat(ref offset);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using NLog;
 using Tumbleweed.FunctionalElements;
-using Tumbleweed.Models.Project;
+using static Tumbleweed.Models.Project;
 using Tumbleweed.ViewModels;
 
 namespace Tumbleweed.Helpers

@@ -12,7 +12,7 @@ using System.Xml.Linq;
 using Tumbleweed.FunctionalElements;
 using Tumbleweed.Helpers;
 using Tumbleweed.Models;
-using Tumbleweed.Models.AlgorithmEditor;
+using static Tumbleweed.Models.AlgorithmEditor;
 
 namespace Tumbleweed.ViewModels
 {
@@ -174,7 +174,7 @@ namespace Tumbleweed.ViewModels
 
         private bool hasUnsavedChanges;
         /// <summary>
-        /// Setting true also marks the project and forces Editor mode. Setting false clears every
+        /// Setting true also marks the project and forces Editing mode. Setting false clears every
         /// diagram's flag but leaves the project's flag as it is. Project must be set before this
         /// is assigned true.
         /// </summary>
@@ -188,7 +188,7 @@ namespace Tumbleweed.ViewModels
                     if (value == true)
                     {
                         Project.HasUnsavedChanges = true;
-                        OperationMode = TypeOfOperationMode.Editor;
+                        OperationMode = TypeOfOperationMode.Editing;
                     }
                     else
                     {

@@ -265,7 +265,7 @@ namespace Tumbleweed.ViewModels
             try
             {
                 // Live values are shown only for saved, non-empty bytecode.
-                Device.OperationMode = HasUnsavedChanges || (project.Bytecode.Length == 0) ? 
+                Device.OperationMode = HasUnsavedChanges || (project.Bytecode == null || project.Bytecode.Length == 0) ? 
                     TypeOfOperationMode.Editing : TypeOfOperationMode.Execution;
 
                 Log.Logger.Debug($"ProjectViewModel.UpdateAlgorithmState(): OperationMode={Device.OperationMode}");
@@ -336,7 +336,7 @@ namespace Tumbleweed.ViewModels
                             // The element returns the offset just past its own record.
                             var fe = Device.GetFunctionalElement(i);
                             Log.Logger.Debug($"offset={offset}; fe function={state.BytecodeData[offset]}; " +
-                                $"functional element [{i}] - {fe.Attributes.FunctionID}");
+                                $"functional element [{i}] - {((FunctionalElement)fe.Attributes).FunctionID}");
                             offset = fe.SetOutputStates(state.BytecodeData, offset + 1);
                         }
                     }
@@ -396,7 +396,7 @@ namespace Tumbleweed.ViewModels
 
                 // Variables start from the initial values stored in the bytecode; each read
                 // advances offset.
-                var number = bytecode.ToUInt16(ref offset);
+                int number = bytecode.ToUInt16(ref offset);
                 Log.Logger.Debug($"offset={offset}; {number} boolean variables");
                 for (int i = 0; i < number; i++)
                 {
@@ -438,7 +438,7 @@ namespace Tumbleweed.ViewModels
                     {
                         var fe = Device.GetFunctionalElement(i);
                         Log.Logger.Debug($"offset={feoffset}; fe function={bytecode.GetFunctionID(feoffset)}; " +
-                            $"functional element [{i}] - {fe.Attributes.FunctionID}");
+                            $"functional element [{i}] - {((FunctionalElement)fe.Attributes).FunctionID}");
                         // Elements run in table order, each consuming its record and returning the
                         // next offset.
                         feoffset = fe.Execute(bytecode, feoffset, Device.Simulator.CycleDurationMs);
