@@ -53,8 +53,9 @@ namespace Tumbleweed.ViewModels
 
         public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
         {
-            // Not simulated: the output stays as loaded from the device.
-            return offset;
+            // Not simulated: the output stays as compiled. Steps over the function code, the two
+            // time points (5 bytes each) and the output.
+            return offset + 12;
         }
 
         public override string GetOutputValue(Bytecode bytecode, int offset, int outputIndex)

@@ -85,8 +85,9 @@ namespace Tumbleweed.ViewModels
         /// <returns>New offset post processing</returns>
         public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
         {
-            // Analog Source has no input values
-            return offset;
+            // Analog Source has no input values: steps over the function code, the signal ID and
+            // the calibration factor.
+            return offset + 1 + sizeof(int) + sizeof(float);
         }
 
         /// <summary>

@@ -37,16 +37,18 @@ namespace Tumbleweed.ViewModels
         }
 
         /// <summary>
-        /// Consumes no bytes, so the next element is read from the same offset.
+        /// Steps over the function code, the signal ID and the default value.
         /// </summary>
         public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
         {
-            return offset;
+            return offset + 1 + 4 + 1;
         }
 
         public override string GetOutputValue(Bytecode bytecode, int offset, int outputIndex)
         {
-            return $"false";
+            // The default value follows the function code and the signal ID.
+            offset += 1 + 4;
+            return bytecode.ToBoolean(ref offset).ToString();
         }
     }
 }

@@ -63,7 +63,7 @@ namespace Tumbleweed.ViewModels
             // The stored text must parse as "True" or "False"; if it does not, the output state is
             // left as it was.
             if (bool.TryParse(
-                this.Diagram.Device.GetBooleanVariable(variableId).Attributes.Value, 
+                ((Variable)this.Diagram.Device.GetBooleanVariable(variableId).Attributes).Value, 
                 out state))
             {
                 // The output shows "1" or "0" rather than the parsed text.
@@ -85,9 +85,9 @@ namespace Tumbleweed.ViewModels
         /// <returns>New offset post processing</returns>
         public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
         {
-            // The block has no state of its own to update during simulation, so the offset is
-            // returned unchanged.
-            return offset;
+            // The block has no state of its own to update during simulation, so it only steps over
+            // the function code and the variable index.
+            return offset + 1 + sizeof(ushort);
         }
 
         /// <summary>

@@ -42,8 +42,9 @@ namespace Tumbleweed.ViewModels
 
         public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
         {
-            // Does no simulation, and the displayed value is always "0".
-            return offset;
+            // Does no simulation, and the displayed value is always "0". Steps over the function
+            // code and the 8-byte time.
+            return offset + 1 + sizeof(long);
         }
 
         public override string GetOutputValue(Bytecode bytecode, int offset, int outputIndex)

@@ -7,8 +7,8 @@ namespace Tumbleweed.ViewModels
 {
     /// <summary>
     /// Base for two-operand comparators with a hysteresis input. Subclasses only supply
-    /// DoOperation; the input order in InputIdx is the order Execute reads operands from the
-    /// bytecode.
+    /// DoOperation; the bytecode holds the operands as x, y, hysteresis (see
+    /// ComparisonElementWithHysteresis.ToBytecode), which is the order Execute reads them.
     /// </summary>
     abstract class DiagramComparisonElementWithHysteresisViewModel : DiagramFunctionalElementViewModel
     {
@@ -57,12 +57,12 @@ namespace Tumbleweed.ViewModels
 
         public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
         {
-            // Skips the one-byte datatype tag, so the three inputs are read in enum order: x,
-            // hysteresis, y.
+            // Skips the one-byte datatype tag, so the three inputs are read in bytecode order: x,
+            // y, hysteresis.
             ++offset;   // datatype, let's assume that it is always should be Real
             float x = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
-            float absHystValue = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
             float y = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
+            float absHystValue = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
 
             // Execute writes the result right after the last input, so the offset it returns
             // points past the output.

@@ -46,8 +46,8 @@ namespace Tumbleweed.ViewModels
             this.Width = 125.0;
             this.NumberOfInputs = 6;
             this.NumberOfOutputs = 3;
-            this.MaxNumberOfInputs = 3;
-            this.MinNumberOfInputs = 3;
+            this.MaxNumberOfInputs = 6;
+            this.MinNumberOfInputs = 6;
         }
 
         /// <inheritdoc/>

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
 using Tumbleweed.Converters;
+using Tumbleweed.Extensions;
 using Tumbleweed.FunctionalElements;
 using Tumbleweed.Helpers;
 using Tumbleweed.ViewModels;
@@ -237,13 +238,13 @@ namespace Tumbleweed.ViewModels
         public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
         {
             // The constant's value is already stored in the bytecode, so executing only steps over
-            // the one function-code byte.
-            return ++offset;   // Skip function code
+            // the function-code byte and the value byte.
+            return offset + 2;   // Skip function code and value
         }
 
         public override string GetOutputValue(Bytecode bytecode, int offset, int outputIndex)
         {
-            // No header is skipped here, so the output value is read directly at the given offset.
+            ++offset;   // Skip function code
             return bytecode.ToBoolean(ref offset).ToString();
         }
     }
@@ -278,13 +279,6 @@ namespace Tumbleweed.ViewModels
             XElement xelement = new XElement(ItemName);
 
             return ToXElement(xelement);
-        }
-
-        public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
-        {
-            // This returns the offset without advancing past any state, so a caller relying on the
-            // returned offset stays at this element's start.
-            return offset;
         }
     }
 
@@ -321,9 +315,9 @@ namespace Tumbleweed.ViewModels
             return ToXElement(xelement);
         }
 
-        public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
+        protected override bool IsEdge(bool signal, bool previousCondition)
         {
-            return offset;
+            return !signal && previousCondition;
         }
     }
 
@@ -396,7 +390,7 @@ namespace Tumbleweed.ViewModels
             {
                 // A zero duration never starts a pulse, because a counter of 0 would read as idle
                 // on the next cycle anyway.
-                if (signal && !previousCondition && pulseDurationMs > 0)        // Detected edge
+                if (IsEdge(signal, previousCondition) && pulseDurationMs > 0)        // Detected edge
                 {
                     pulseDurationCounterMs = pulseDurationMs; // CNT = PARAM1
                     output = true;
@@ -434,6 +428,11 @@ namespace Tumbleweed.ViewModels
             // previous-condition byte to reach the output byte.
             offset += FunctionalElement.StatesOfReferences.SizeOf() + FunctionalElement.DataType.Real.SizeOf() + FunctionalElement.DataType.Boolean.SizeOf() + FunctionalElement.DataType.Function.SizeOf();   // Get to Output
             return bytecode.ToBoolean(ref offset).ToString();
+        }
+
+        protected virtual bool IsEdge(bool signal, bool previousCondition)
+        {
+            return signal && !previousCondition;
         }
     }
 
@@ -747,6 +746,8 @@ namespace Tumbleweed.ViewModels
 
     internal abstract class DiagramFlipflopViewModel : DiagramFunctionalElementViewModel
     {
+        public const int OutputIndex = 0;
+
         public DiagramFlipflopViewModel(DiagramViewModel parentDiagram) : base(parentDiagram)
         {
             NumberOfInputs = 2;

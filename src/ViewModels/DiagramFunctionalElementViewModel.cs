@@ -441,15 +441,15 @@ namespace Tumbleweed.ViewModels
             // byte either way.
             switch (bytes[offset])
             {
-                case (byte)DataType.Integer:
+                case 0:     // Int
                     output.DataType = FunctionalElement.DataType.Integer;
                     break;
 
-                case (byte)DataType.Real:
+                case 1:     // Float
                     output.DataType = FunctionalElement.DataType.Real;
                     break;
 
-                case (byte)DataType.Boolean:
+                case 2:     // Bool
                     output.DataType = FunctionalElement.DataType.Boolean;
                     break;
             }

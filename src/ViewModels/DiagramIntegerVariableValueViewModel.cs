@@ -64,7 +64,7 @@ namespace Tumbleweed.ViewModels
             // it stands.
             this.SetStateOfOutput(
                 this.Outputs[0],
-                this.Diagram.Device.GetIntegerVariable(variableId).Attributes.Value);
+                ((Variable)this.Diagram.Device.GetIntegerVariable(variableId).Attributes).Value);
             // Only the two-byte id is consumed, so the next block's data starts right after it.
             offset += sizeof(ushort);
 
@@ -80,9 +80,9 @@ namespace Tumbleweed.ViewModels
         /// <returns>New offset post processing</returns>
         public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
         {
-            // The block has no state of its own to update during simulation, so the offset is
-            // returned unchanged.
-            return offset;
+            // The block has no state of its own to update during simulation, so it only steps over
+            // the function code and the variable index.
+            return offset + 1 + sizeof(ushort);
         }
 
         /// <summary>

@@ -23,15 +23,6 @@ namespace Tumbleweed.ViewModels
             return base.ToXElement(xelement);
         }
 
-        /// <summary>
-        /// Overrides the base Execute with no reads or writes, so this element's output never
-        /// changes in simulation and the offset does not move.
-        /// </summary>
-        public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
-        {
-            return offset;
-        }
-
         protected override bool DoOperation(float leftOperand, float rightOperand, float hysteresisValue)
         {
             // Mirror of the greater comparator. With x = 5, y = 8 and hysteresis 2, the difference

@@ -147,10 +147,10 @@ namespace Tumbleweed.ViewModels
             // The output and history are written back starting here, once they have been read.
             int outputOffset = offset;
 
-            float u = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
-            bytecode.ToByte(ref offset); // output data state
-            float xLast = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
-            float xPreLast = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
+            bytecode.ToByte(ref offset); // output data type
+            float u = bytecode.ToFloat(ref offset);
+            float xLast = bytecode.ToFloat(ref offset);
+            float xPreLast = bytecode.ToFloat(ref offset);
 
             // Updates only once SimulationTime reaches the control cycle, and otherwise holds u.
             // The cycle in which the time is reset does not count toward the next interval.

@@ -98,7 +98,8 @@ namespace Tumbleweed.ViewModels
         {
             // One byte more than SetOutputStates skips, to step over the datatype byte.
             offset += 13;
-            return bytecode.ToUInt32(ref offset).ToString();
+            return (string)MsToSecondsConverter.Instance.Convert(
+                    bytecode.ToInt32(ref offset), null, null, System.Threading.Thread.CurrentThread.CurrentUICulture);
         }
     }
 }
