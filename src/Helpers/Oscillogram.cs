@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using NLog;
@@ -563,7 +564,7 @@ namespace Tumbleweed.Helpers
             // Open config file and write config info to it
             try
             {
-                using (FileStream fileStream = File.OpenWrite(configFilePath))
+                using (FileStream fileStream = File.Create(configFilePath))
                 {
                     returnValue = WriteConfigFile(fileStream);
                 }
@@ -580,7 +581,7 @@ namespace Tumbleweed.Helpers
                 string dataFilePath = name + DATA_FILE_EXTENSION;
                 try
                 {
-                    dataFile = File.OpenWrite(dataFilePath);
+                    dataFile = File.Create(dataFilePath);
                 }
                 catch (Exception)
                 {
@@ -872,7 +873,7 @@ namespace Tumbleweed.Helpers
                 // Numbers use G7, at most seven significant digits, so 0.123456789 is written as
                 // 0.1234568.
                 stringBuilder.AppendFormat(
-                    "{0},{1},{2},{3},{4},{5:G7},{6:G7},{7:G7},{8:G7},{9:G7}",
+                    CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4},{5:G7},{6:G7},{7:G7},{8:G7},{9:G7}",
                     channel.Index,
                     channel.Name,
                     channel.PhaseName,
@@ -888,7 +889,7 @@ namespace Tumbleweed.Helpers
                 {
                     // Revisions after 1991 add the CT/PT primary and secondary factors and a
                     // scaling letter, 'P' for PRIMARY and 'S' otherwise.
-                    stringBuilder.AppendFormat(",{0:G7},{1:G7},{2}", channel.PrimaryFactor, channel.SecondaryFactor,
+                    stringBuilder.AppendFormat(CultureInfo.InvariantCulture, ",{0:G7},{1:G7},{2}", channel.PrimaryFactor, channel.SecondaryFactor,
                         channel.DataScalingID == AnalogValueScalingID.PRIMARY ? 'P' : 'S');
                 }
                 
@@ -918,7 +919,7 @@ namespace Tumbleweed.Helpers
             }
 
             // *. Line frequency (59.94)
-            stringBuilder.AppendFormat("{0:G7}", Config.LineFrequency);
+            stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0:G7}", Config.LineFrequency);
 
             // Add line delimiter
             stringBuilder.Append(LINE_DELIMITER);
@@ -934,7 +935,7 @@ namespace Tumbleweed.Helpers
             {
                 // The trailing comma belongs to the text before the last-sample field, so the
                 // offset taken next points at the first padded character of that field.
-                stringBuilder.AppendFormat("{0:G7},", sampleRateInfo.SampleRate);
+                stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0:G7},", sampleRateInfo.SampleRate);
 
                 // Store the byte offset of the last sample number in the output argument
                 byte[] buffer_ = System.Text.Encoding.UTF8.GetBytes(stringBuilder.ToString());
@@ -1020,7 +1021,7 @@ namespace Tumbleweed.Helpers
                 // Lines 11 to 13 are written only for revisions after 1991, so a 1991
                 // configuration ends with the data file type line. The values of TimeQualityCode
                 // and LeapSecondIndicator are the characters written, so the defaults give "0,0".
-                stringBuilder.AppendFormat("{0:G7}", Config.TimestampMultiplicationFactor);
+                stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0:G7}", Config.TimestampMultiplicationFactor);
 
                 // Add line delimiter
                 stringBuilder.Append(LINE_DELIMITER);

@@ -116,5 +116,8 @@ namespace Tumbleweed.ViewModels
         {
             Instrument.Detach(this);
         }
+
+        // Every kind of probe shares the attributes of ProbeAttributesViewModel.
+        protected override string MakeFullTypeName(string typeName) => typeof(ProbeAttributesViewModel).FullName;
     }
 }

@@ -1,8 +1,4 @@
-using Tumbleweed.ErrorMessageIds;
 using Tumbleweed.FunctionalElements;
-using Tumbleweed.Tools.DiagramPropertiesDialog;
-using Tumbleweed.FunctionalElementsAttributes;
-using Tumbleweed.ExpressionTree;
 using System;
 using System.Xml.Linq;
 
