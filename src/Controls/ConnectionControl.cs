@@ -43,14 +43,24 @@ namespace Tumbleweed.Controls
             {
                 Point mousePosition = e.GetPosition(this);
                 double x = dataContext.FindVerticalSegmentAbscissa(mousePosition);
-                if (x >= 0 && Math.Abs(x - mousePosition.X) < 2)
+                double y = dataContext.FindHorizontalSegmentOrdinate(mousePosition);
+                // While a segment is dragged, the cursor (and so the direction) stays as it is.
+                if (!IsMouseCaptured && x >= 0 && Math.Abs(x - mousePosition.X) < 2)
                 {
                     Cursor = Cursors.SizeWE;
+                }
+                else if (!IsMouseCaptured && y >= 0 && Math.Abs(y - mousePosition.Y) < 2)
+                {
+                    Cursor = Cursors.SizeNS;
                 }
 
                 if (e.LeftButton == MouseButtonState.Pressed && IsMouseCaptured && Cursor == Cursors.SizeWE)
                 {
                     dataContext.MoveVerticalSegmentToPoint(x, mousePosition);
+                }
+                else if (e.LeftButton == MouseButtonState.Pressed && IsMouseCaptured && Cursor == Cursors.SizeNS)
+                {
+                    dataContext.MoveHorizontalSegmentToPoint(y, mousePosition);
                 }
             }
         }

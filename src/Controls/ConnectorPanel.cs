@@ -69,7 +69,7 @@ namespace Tumbleweed.Controls
                     if (double.IsNaN(y))
                         y = 0;
 
-                    connector.Arrange(new Rect(new Point(x, y), connector.DesiredSize));
+                    child.Arrange(new Rect(new Point(x, y), child.DesiredSize));
 
                     i++;
                 }

@@ -877,15 +877,15 @@ namespace Tumbleweed.ViewModels
 
         /// <summary>
         /// Moves each selected item up one step by swapping ZIndex with the one item at the target
-        /// index. Selected items are taken top-down, and the i-th may rise no higher than
-        /// Items.Count - 1 - i, so a block already at the top stays put. Example with 5 items,
-        /// selected at 4 and 2: 4 stays, and 2 swaps with the item at 3.
+        /// index. Selected items are taken top-down, and the i-th may rise no higher than the
+        /// highest ZIndex minus i, so a block already at the top stays put. Example with ZIndex
+        /// 0 to 4, selected at 4 and 2: 4 stays, and 2 swaps with the item at 3.
         /// </summary>
         public void BringForwardSelectedItems()
         {
             var oldItems = new List<XElement>();
             var selectedItems = SelectedItems.OrderByDescending(item => item.ZIndex).ToList();
-            int maxIndex = Items.Count;
+            int maxIndex = Items.Count == 0 ? 0 : Items.Max(item => item.ZIndex) + 1;
 
             for (int i = 0; i < selectedItems.Count; i++)
             {
@@ -1182,7 +1182,7 @@ namespace Tumbleweed.ViewModels
         public void ItemDragStarted(DiagramEntityViewModel item)
         {
             draggableItemUnderCursor = item.ToXElement();
-            dragAction.Old.Clear();
+            dragAction = new DiagramActionUnit(DiagramActionType.Properties);
             foreach (var itemVM in SelectedItems)
             {
                 dragAction.Old.Add(itemVM.ToXElement());
@@ -1385,7 +1385,7 @@ namespace Tumbleweed.ViewModels
             }
             actions.Add(action);
             // Any recorded edit switches the device back to editor mode and marks it unsaved.
-            Device.OperationMode = TypeOfOperationMode.Editor;
+            Device.OperationMode = TypeOfOperationMode.Editing;
             HasUnsavedChanges = true;
         }
 
@@ -1396,20 +1396,22 @@ namespace Tumbleweed.ViewModels
             {
                 item = GetItem(new Guid(xel.Attribute(IdAttributeName).Value));
                 Items.Remove(item);
+                (item as DiagramProbeViewModel)?.Detach();
             }
         }
 
         /// <summary>
         /// Elements are added before connections because a connection resolves its end elements by
-        /// id from Items. Delete steps list connections before the elements they touch, so the
-        /// order of the list cannot be relied on.
+        /// id from Items, and probes come last because a probe finds its connection there. Delete
+        /// steps list connections before the elements they touch, so the order of the list cannot
+        /// be relied on.
         /// </summary>
         private void DoAdd(IList<XElement> list)
         {
             DiagramItemViewModelBase item;
             foreach (var xel in list)
             {
-                if (xel.Name != "Connection")
+                if (xel.Name != "Connection" && xel.Name != "OscillographProbe")
                 {
                     item = DiagramItemViewModelBase.Create(xel, this);
                     item.DiagramItemPropertyChangingEvent += HandleDiagramItemPropertyChangingEvent;
@@ -1419,6 +1421,15 @@ namespace Tumbleweed.ViewModels
             foreach (var xel in list)
             {
                 if (xel.Name == "Connection")
+                {
+                    item = DiagramItemViewModelBase.Create(xel, this);
+                    item.DiagramItemPropertyChangingEvent += HandleDiagramItemPropertyChangingEvent;
+                    Items.Add(item);
+                }
+            }
+            foreach (var xel in list)
+            {
+                if (xel.Name == "OscillographProbe")
                 {
                     item = DiagramItemViewModelBase.Create(xel, this);
                     item.DiagramItemPropertyChangingEvent += HandleDiagramItemPropertyChangingEvent;
@@ -1538,6 +1549,9 @@ namespace Tumbleweed.ViewModels
 
             // Маркировка соединений.
             MarkIntersectionsOfConnections();
+            // Связанности между внутренними сигналами и значения переменных, как при загрузке.
+            Device.InitializeLinksBetweenInternalSignals();
+            Device.InitializeVariableValues();
 
             // FixAction
             var action = new DiagramActionUnit(DiagramActionType.Add);
@@ -1973,9 +1987,11 @@ namespace Tumbleweed.ViewModels
 	        }
 
 	        // ToList is needed because Items changes inside the loop. Each kind of item unlinks
-	        // its cross-references before it disappears.
+	        // its cross-references before it disappears. A selected probe already removed with its
+	        // connection is skipped, so it is recorded once.
 	        foreach (DiagramItemViewModelBase item in SelectedItems.ToList())
             {
+                if (!Items.Contains(item)) continue;
                 action.Old.Add(item.ToXElement());
                 Items.Remove(item);
 
@@ -2004,6 +2020,10 @@ namespace Tumbleweed.ViewModels
                 {
                     VariableValue value = variableValue.Attributes as VariableValue;
                     value?.ReferencedVariable?.DisassociateFromValue(value);
+                }
+                else if (item is DiagramProbeViewModel probe)
+                {
+                    probe.Detach();
                 }
             }
             FixAction(action);
