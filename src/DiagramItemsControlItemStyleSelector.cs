@@ -7,7 +7,7 @@ namespace Tumbleweed
 {
     /// <summary>
     /// Селектор контентных представлений для графических объектов в редакторе схем.  
-    /// Использует стили, описанные в <see cref="Tumbleweed.Controls.ProjectEditorPage"/>
+    /// Использует стили словаря библиотеки Resources/TumbleweedResources.xaml (на уровне приложения)
     /// </summary>
     public class DiagramItemsControlItemStyleSelector : StyleSelector
     { 

@@ -108,7 +108,8 @@ namespace Tumbleweed.Controls
             }
 
             // In paste mode any click ends the mode. Only a click on bare canvas pastes, at the
-            // click point; the preview is removed either way.
+            // click point; the preview is removed either way. The click goes no further, so the
+            // canvas does not clear the pasted selection.
             if (DiagramVM.Mode == DiagramViewModel.EditorMode.Paste)
             {
                 if (DiagramEditorZoomBox.EditorCanvas.IsMouseDirectlyOver)
@@ -117,6 +118,7 @@ namespace Tumbleweed.Controls
                 }
                 DiagramEditorZoomBox.EditorCanvas.DeletePastePreview();
                 DiagramVM.Mode = DiagramViewModel.EditorMode.Selection;
+                e.Handled = true;
             }
         }
 

@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using Tumbleweed.Dialogs;
+using Tumbleweed.FunctionalElements;
 
 namespace Tumbleweed.Controls
 {
@@ -19,6 +21,39 @@ namespace Tumbleweed.Controls
             // WPF formats bound values as en-US unless Language is set. The culture is read only
             // once, here, and child elements inherit it.
             this.Language = System.Windows.Markup.XmlLanguage.GetLanguage(System.Threading.Thread.CurrentThread.CurrentUICulture.IetfLanguageTag);
+        }
+
+        /// <summary>
+        /// Выбор сигнала устройства для входного сигнала: результат - ElementIndex сигнала.
+        /// </summary>
+        private void SelectSignal_Click(object sender, RoutedEventArgs e)
+        {
+            var signal = (Signal)((FrameworkElement)sender).DataContext;
+            var dialog = new SelectSignalDialog(signal) { Owner = Window.GetWindow(this) };
+            if (dialog.ShowDialog() == true && dialog.SelectedItem != null)
+                signal.ElementIndex = dialog.SelectedItem.ElementIndex;
+        }
+
+        /// <summary>
+        /// Связывает внутренний вход с выбранным внутренним выходом.
+        /// </summary>
+        private void SelectInternalSinkSignal_Click(object sender, RoutedEventArgs e)
+        {
+            var input = (InternalSourceSignal)((FrameworkElement)sender).DataContext;
+            var dialog = new SelectInternalSinkSignalDialog { Owner = Window.GetWindow(this), SourceSignal = input };
+            if (dialog.ShowDialog() == true && dialog.SelectedItem is InternalSinkSignal output)
+                output.AssociateWithInput(input);
+        }
+
+        /// <summary>
+        /// Связывает значение переменной с выбранной переменной.
+        /// </summary>
+        private void SelectVariable_Click(object sender, RoutedEventArgs e)
+        {
+            var value = (VariableValue)((FrameworkElement)sender).DataContext;
+            var dialog = new SelectVariableDialog(value) { Owner = Window.GetWindow(this) };
+            if (dialog.ShowDialog() == true && dialog.SelectedItem != null)
+                dialog.SelectedItem.AssociateWithValue(value);
         }
     }
 }

@@ -1,4 +1,7 @@
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using Tumbleweed.Helpers;
 using Tumbleweed.ViewModels;
 
 namespace Tumbleweed.Controls
@@ -9,11 +12,26 @@ namespace Tumbleweed.Controls
     public partial class ToolBoxControl : UserControl
     {
         /// <summary>
-        /// There is no code-behind logic; content and bindings come from the XAML.
+        /// Content and bindings come from the XAML; the code-behind only starts the drag of a block.
         /// </summary>
         public ToolBoxControl()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Moving the mouse with the left button held over a library item drags its block type and
+        /// size onto the sheet.
+        /// </summary>
+        private void ToolBoxItem_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.LeftButton != MouseButtonState.Pressed)
+                return;
+
+            var data = (ToolBoxData)((FrameworkElement)sender).DataContext;
+            DragDrop.DoDragDrop((DependencyObject)sender,
+                new DragObject { ContentType = data.ElementType, DesiredSize = new Size(data.Width, data.Height) },
+                DragDropEffects.Copy);
         }
     }
 }

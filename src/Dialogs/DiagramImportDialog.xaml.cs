@@ -17,7 +17,7 @@ namespace Tumbleweed.Dialogs
         /// Built in PostInit from ImportSignals; stays null until PostInit is called.
         /// </summary>
         private ListCollectionView _view;
-        public ObservableCollection<ImportSignal> ImportSignals = new ObservableCollection<ImportSignal>();
+        public ObservableCollection<ImportSignal> ImportSignals { get; } = new ObservableCollection<ImportSignal>();
 
         public DiagramImportDialog()
         {
@@ -26,7 +26,7 @@ namespace Tumbleweed.Dialogs
 
         /// <summary>
         /// Expects SignalID, ShortName and Id attributes; a missing one throws on .Value.
-        /// SignalType is never set here, so it stays null.
+        /// SignalType is the block's type, named by the element (BinarySourceSignal, AnalogSourceSignal...).
         /// </summary>
         public void Add(XElement xElement)
         {
@@ -35,9 +35,9 @@ namespace Tumbleweed.Dialogs
                 SignalID = xElement.Attribute("SignalID").Value,
                 ShortName = xElement.Attribute("ShortName").Value,
                 Id = xElement.Attribute("Id").Value,
+                SignalType = Type.GetType("Tumbleweed.FunctionalElements." + xElement.Name),
             };
            
-            // SignalType is still null at this point, so the lookup runs with a null type.
             importSignal.UserChoice = SignalListViewModel.GetSignalByTypeAndName(importSignal.ShortName, importSignal.SignalType);
                 
             // Signals that resolve only to the default signal are dropped and never shown for
@@ -159,6 +159,7 @@ namespace Tumbleweed.Dialogs
         public Type SignalType { get; set; }
         public string Id { get; set; }
         public SignalListViewModel.Signal UserChoice { get; set; }
+        public ObservableCollection<SignalListViewModel.Signal> Signals => SignalListViewModel.GetSignalCollectionByType(SignalType);
     }
 
     /// <summary>

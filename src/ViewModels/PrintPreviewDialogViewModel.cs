@@ -123,7 +123,7 @@ namespace Tumbleweed.ViewModels
             }
         }
 
-        public const double DiagramScaleStep = 10.0;
+        public const double DiagramScaleStep = 0.1;
 
         #endregion
 

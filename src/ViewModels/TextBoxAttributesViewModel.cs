@@ -41,7 +41,7 @@ namespace Tumbleweed.ViewModels
                 {
                     DiagramEntity.NotifyPropertyChanging("TextBrush");
                     textBrush = value;
-                    NotifyPropertyChanged(propertyName: "TextBrush");
+                    NotifyPropertyChanged(name: "TextBrush");
                 }
             }
         }
@@ -57,7 +57,7 @@ namespace Tumbleweed.ViewModels
                     // changes the XML attribute name too.
                     DiagramEntity.NotifyPropertyChanging(FontSizeAttributeName);
                     fontSize = value;
-                    NotifyPropertyChanged(propertyName: FontSizeAttributeName);
+                    NotifyPropertyChanged(name: FontSizeAttributeName);
                 }
             }
         }
