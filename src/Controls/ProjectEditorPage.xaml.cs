@@ -11,6 +11,7 @@ using System.Windows.Media;
 using System.Xml.Linq;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Reflection;
 using Tumbleweed.Models;
 using Tumbleweed.ViewModels;
@@ -43,6 +44,8 @@ namespace Tumbleweed.Controls
         public static RoutedCommand DiagramImport = new RoutedCommand();
         public static RoutedCommand DiagramExport = new RoutedCommand();
         public static RoutedCommand ShowMessageWindow = new RoutedCommand();
+        public static RoutedCommand Run = new RoutedCommand();
+        public static RoutedCommand Stop = new RoutedCommand();
         public readonly AlgorithmEditor Editor;
         bool _isNewDiagramAdded;
 
@@ -60,9 +63,31 @@ namespace Tumbleweed.Controls
             ApplicationCommands.Save.Text = "Сохранить проект";
             ApplicationCommands.Print.Text = "Напечатать схему";
 
+            // The library's resource dictionary is merged into the application once, before the
+            // page's markup that uses its keys.
+            var resources = new Uri("pack://application:,,,/TumbleweedLib;component/Resources/TumbleweedResources.xaml");
+            if (!Application.Current.Resources.MergedDictionaries.Any(dictionary => dictionary.Source == resources))
+            {
+                Application.Current.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = resources });
+            }
+
             // The command captions are set before InitializeComponent so menus and buttons built
             // from these commands get the translated texts.
             InitializeComponent();
+
+            // AnewCheckAllSignals and ShowMessageWindow are executed with Application.Current.MainWindow
+            // as their target, so the page's bindings for them are added to that window too.
+            Loaded += (sender, e) =>
+            {
+                foreach (CommandBinding binding in CommandBindings)
+                {
+                    if ((binding.Command == AnewCheckAllSignals || binding.Command == ShowMessageWindow) &&
+                        !Application.Current.MainWindow.CommandBindings.Contains(binding))
+                    {
+                        Application.Current.MainWindow.CommandBindings.Add(binding);
+                    }
+                }
+            };
 
             Log.Logger.Info("TumbleweedLib version=" + Version);
 
@@ -140,6 +165,53 @@ namespace Tumbleweed.Controls
             if (ProjectVM != null && ProjectVM.Device != null)
             {
                 ProjectVM.Device.CheckAllSignals();
+            }
+        }
+
+        private async void Save_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            Project project;
+            try
+            {
+                project = Editor.PrepareProjectForSaving();
+            }
+            catch (AlgorithmEditor.CompilerError ex)
+            {
+                MessageBox.Show(ex.Message, "Ошибка компиляции", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
+
+            // A project the host did not save keeps its unsaved changes.
+            bool saved = Editor.SaveProjectAsync != null ?
+                await Editor.SaveProjectAsync(project, CancellationToken.None) : Editor.SaveProject?.Invoke(project) == true;
+            if (!saved)
+            {
+                Editor.HasUnsavedChanges = true;
+            }
+        }
+
+        private async void Run_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            await ExecuteCommand(AlgorithmEditor.Command.Run);
+        }
+
+        private async void Stop_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            await ExecuteCommand(AlgorithmEditor.Command.Stop);
+        }
+
+        /// <summary>
+        /// Hands the command to the host: to the async callback when the host gave one.
+        /// </summary>
+        private async Task ExecuteCommand(AlgorithmEditor.Command command)
+        {
+            if (Editor.ExecuteCommandAsync != null)
+            {
+                await Editor.ExecuteCommandAsync(command, CancellationToken.None);
+            }
+            else
+            {
+                Editor.ExecuteCommand?.Invoke(command);
             }
         }
 

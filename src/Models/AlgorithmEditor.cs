@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Media.Effects;
+using System.Windows.Threading;
 using Tumbleweed.Controls;
 using Tumbleweed.Models;
 using Tumbleweed.ViewModels;
@@ -218,12 +219,12 @@ namespace Tumbleweed.Models
         }
         
         /// <summary>
-        /// Runs on the thread pool. The token only prevents a task that has not started yet. It
-        /// cannot stop an open already in progress.
+        /// Runs on the page's dispatcher, since it builds the page's view models. The token only
+        /// prevents a task that has not started yet. It cannot stop an open already in progress.
         /// </summary>
         public Task OpenProjectAsync(Project project, CancellationToken cancellationToken)
         {
-            return Task.Run(() => OpenProject(project), cancellationToken);
+            return projectEditor.Dispatcher.InvokeAsync(() => OpenProject(project), DispatcherPriority.Normal, cancellationToken).Task;
         }
 
         public Project PrepareProjectForSaving(bool ignoreCompileErrors=false)
@@ -252,7 +253,7 @@ namespace Tumbleweed.Models
         /// </summary>
         public Task<Project> PrepareProjectForSavingAsync(CancellationToken cancellationToken, bool ignoreCompileErrors = false)
         {
-            return Task.Run(() => PrepareProjectForSaving(ignoreCompileErrors), cancellationToken);
+            return projectEditor.Dispatcher.InvokeAsync(() => PrepareProjectForSaving(ignoreCompileErrors), DispatcherPriority.Normal, cancellationToken).Task;
         }
 
         /// <summary>
@@ -261,7 +262,7 @@ namespace Tumbleweed.Models
         /// </summary>
         public Task UpdateAlgorithmStateAsync(AlgorithmState state, CancellationToken cancellationToken)
         {
-            return Task.Run(() => UpdateAlgorithmState(state), cancellationToken);
+            return projectEditor.Dispatcher.InvokeAsync(() => UpdateAlgorithmState(state), DispatcherPriority.Normal, cancellationToken).Task;
         }
         
         public void UpdateAlgorithmState(AlgorithmState state)
