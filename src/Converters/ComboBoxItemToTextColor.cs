@@ -25,7 +25,7 @@ namespace Tumbleweed.Converters {
             // The item must sit inside a ComboBox whose DataContext is an ImportSignal. If not,
             // the lookups below throw.
             var comboBoxControl = ItemsControl.ItemsControlFromItemContainer(comboBoxItem) as ComboBox;
-            BinarySignal signalElement = comboBoxItem.DataContext as BinarySignal;
+            Signal signalElement = comboBoxItem.DataContext as Signal;
             ImportSignal importedSignal = comboBoxControl.DataContext as ImportSignal;
             // Starts as true, so an unknown parameter paints every entry green.
             bool equalResult = true;

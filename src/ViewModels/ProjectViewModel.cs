@@ -154,6 +154,8 @@ namespace Tumbleweed.ViewModels
                 this.algorithmEditor = algorithmEditor;
 
                 SignalListViewModel.Initialize(project);
+                // Каналы осциллографа принадлежат щупам открываемого проекта.
+                Oscillograph = new Oscillograph();
                 Device = new DeviceViewModel(this, project);
 
                 // With no bytecode, the hash of empty bytecode is stored, so a reported state
