@@ -421,6 +421,8 @@ namespace Tumbleweed.Controls
                 // Adding to DiagramCollection goes through the bound TabControl and may raise
                 // SelectionChanged, which reads the flag set above.
                 ProjectVM.Device.AddDiagram(new DiagramViewModel(ProjectVM.Device));
+                // Если выбор вкладки при добавлении не сменился, флаг не должен отменить следующий выбор пользователя.
+                _isNewDiagramAdded = false;
             }
         }
 
@@ -482,7 +484,14 @@ namespace Tumbleweed.Controls
             simulationDialog.DataContext = ProjectVM.Device.Simulator;
             if (simulationDialog.ShowDialog() == true)
             {
-                ProjectVM.ExecuteBytecode();
+                try
+                {
+                    ProjectVM.ExecuteBytecode();
+                }
+                catch (AlgorithmEditor.CompilerError ex)
+                {
+                    MessageBox.Show(ex.Message, "Ошибка компиляции", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
             }
         }
 
@@ -631,6 +640,7 @@ namespace Tumbleweed.Controls
                 {
                     ProjectVM.Device.SelectedDiagram = diagram;
                     diagram.UpdateUsageStatistics();
+                    Editor?.NotifyPropertyChanged(nameof(AlgorithmEditor.SelectedDiagramIndex));
                 }
             }
         }

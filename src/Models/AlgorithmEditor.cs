@@ -180,8 +180,7 @@ namespace Tumbleweed.Models
         }
 
         /// <summary>
-        /// Only changes made through this property raise the notification. OpenProject sets the
-        /// editor index directly, so no notification is raised there.
+        /// The page also raises the notification when the user selects another tab.
         /// </summary>
         public int SelectedDiagramIndex
         {

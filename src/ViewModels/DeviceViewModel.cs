@@ -522,7 +522,7 @@ namespace Tumbleweed.ViewModels
                 {
                     throw new InvalidDiagramStructure();
                 }
-                catch (ArgumentNullException)
+                catch (ArgumentException)
                 {
                     throw new InvalidDiagramStructure();
                 }

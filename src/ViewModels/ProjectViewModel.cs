@@ -383,6 +383,8 @@ namespace Tumbleweed.ViewModels
                     var errors = new List<DiagramViewModel.Exception>();
                     var compiler = new DiagramCompiler(Device);
                     bytecode = compiler.Compile(errors);
+                    // С ошибками байт-код пуст: моделировать нечего.
+                    if (errors.Count > 0) throw errors[0];
                 }
                 catch (Exception ex)
                 {
