@@ -23,11 +23,11 @@ namespace Tumbleweed.Helpers
         double samplesPerSecond;
 
         /// <summary>
-        /// Starts a new recording with the channels attached now.
+        /// Starts a new recording with the channels attached now to probes on the device's diagrams.
         /// </summary>
         public void Start()
         {
-            IEnumerable<Channel> channels = Channels.OrderBy(channel => channel.Index);
+            IEnumerable<Channel> channels = Channels.Where(channel => channel.Probe.Diagram.Device.Items.Contains(channel.Probe)).OrderBy(channel => channel.Index);
             digitalChannels = channels.Where(channel => channel.Probe.DataType == FunctionalElement.DataType.Boolean).ToList();
             analogChannels = channels.Where(channel => channel.Probe.DataType == FunctionalElement.DataType.Integer ||
                                                        channel.Probe.DataType == FunctionalElement.DataType.Real).ToList();

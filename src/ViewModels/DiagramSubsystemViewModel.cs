@@ -86,7 +86,7 @@ namespace Tumbleweed.ViewModels
         /// </summary>
         public override int SetOutputStates(byte[] bytes, int offset)
         {
-            return offset;
+            return offset - 1;    // The record is empty: there is no function byte to skip
         }
 
         public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
