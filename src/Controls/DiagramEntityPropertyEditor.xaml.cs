@@ -42,7 +42,11 @@ namespace Tumbleweed.Controls
             var input = (InternalSourceSignal)((FrameworkElement)sender).DataContext;
             var dialog = new SelectInternalSinkSignalDialog { Owner = Window.GetWindow(this), SourceSignal = input };
             if (dialog.ShowDialog() == true && dialog.SelectedItem is InternalSinkSignal output)
+            {
                 output.AssociateWithInput(input);
+                // Связь сохраняется в XML входа, но в историю не записывается: схема помечается изменённой.
+                input.DiagramEntity.Diagram.HasUnsavedChanges = true;
+            }
         }
 
         /// <summary>
@@ -53,7 +57,10 @@ namespace Tumbleweed.Controls
             var value = (VariableValue)((FrameworkElement)sender).DataContext;
             var dialog = new SelectVariableDialog(value) { Owner = Window.GetWindow(this) };
             if (dialog.ShowDialog() == true && dialog.SelectedItem != null)
+            {
                 dialog.SelectedItem.AssociateWithValue(value);
+                value.DiagramEntity.Diagram.HasUnsavedChanges = true;
+            }
         }
     }
 }
