@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -35,8 +36,9 @@ namespace Tumbleweed.Controls
         private void DiagramEditor_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // Text boxes keep arrow keys and Escape for caret movement and editing, rather than
-            // moving parts.
-            if (e.OriginalSource is TextBox)
+            // moving parts; so do the fields of the floating editor, which lies over the canvas in
+            // the scroll viewer, not in the canvas.
+            if (e.OriginalSource is TextBox || (EditorScrollViewer.IsKeyboardFocusWithin && !DiagramEditorZoomBox.EditorCanvas.IsKeyboardFocusWithin))
             {
                 return;
             }
@@ -79,12 +81,13 @@ namespace Tumbleweed.Controls
             }
 
             // Wrapping the step in drag start and completion sends a keyboard move down the same
-            // path as a mouse drag. The first selected item stands for the whole drag.
-            if (DiagramVM.SelectedItems.Count > 0)
+            // path as a mouse drag. The first selected block stands for the whole drag, since a
+            // selected connection is no block.
+            if (DiagramVM.SelectedItems.OfType<DiagramEntityViewModel>().FirstOrDefault() is DiagramEntityViewModel item)
             {
-                DiagramVM.ItemDragStarted((DiagramEntityViewModel)DiagramVM.SelectedItems[0]);
+                DiagramVM.ItemDragStarted(item);
                 DiagramVM.MoveEntity(deltaX, deltaY, true);
-                DiagramVM.ItemDragCompleted((DiagramEntityViewModel)DiagramVM.SelectedItems[0]);
+                DiagramVM.ItemDragCompleted(item);
             }
             // Arrow keys are handled even with nothing selected, so they never scroll the
             // ScrollViewer or move focus.
@@ -328,7 +331,8 @@ namespace Tumbleweed.Controls
         }
         private void Align_Enabled(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = HasSelectedItems;
+            // Aligning needs a selected block: a selected connection alone has no edges.
+            e.CanExecute = DiagramVM != null && DiagramVM.SelectedItems.OfType<DiagramEntityViewModel>().Any();
         }
 
         private void AttachOscillographProbe_Executed(object sender, ExecutedRoutedEventArgs e)

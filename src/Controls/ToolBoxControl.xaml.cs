@@ -12,11 +12,21 @@ namespace Tumbleweed.Controls
     public partial class ToolBoxControl : UserControl
     {
         /// <summary>
-        /// Content and bindings come from the XAML; the code-behind only starts the drag of a block.
+        /// Content and bindings come from the XAML; the code-behind focuses a library item and starts
+        /// the drag of its block.
         /// </summary>
         public ToolBoxControl()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A click focuses the library item, so that F1 (ApplicationCommands.Help, which reads
+        /// Help.Topic from the focused element) shows the help topic of its block.
+        /// </summary>
+        private void ToolBoxItem_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            e.Handled = ((UIElement)sender).Focus();
         }
 
         /// <summary>

@@ -508,18 +508,19 @@ namespace Tumbleweed.ViewModels
 
         /// <summary>
         /// Returns the Y of the horizontal segment nearest to position.Y, or -1 if the route has
-        /// none.
+        /// none. Only segments of some length between inner points count: moving one that ends at
+        /// a connector, or a point where the route runs straight on, would slant the route.
         /// </summary>
         public double FindHorizontalSegmentOrdinate(Point position)
         {
             double ordinate = -1;
             double mindist = Double.MaxValue;
-            Point prevpoint = ConnectionPoints[0];
-            for (int i = 1; i < ConnectionPoints.Count; i++)
+            Point prevpoint = ConnectionPoints[1];
+            for (int i = 2; i < ConnectionPoints.Count - 1; i++)
             {
                 Point p = ConnectionPoints[i];
                 // check if the segment is horizontal
-                if (Math.Abs(p.Y - prevpoint.Y) <= horizontalityTolerance)
+                if (Math.Abs(p.Y - prevpoint.Y) <= horizontalityTolerance && Math.Abs(p.X - prevpoint.X) > verticalityTolerance)
                 {
                     // update search results
                     double dist = Math.Abs(position.Y - p.Y);

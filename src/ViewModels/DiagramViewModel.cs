@@ -1216,6 +1216,8 @@ namespace Tumbleweed.ViewModels
             if (isItemChanged)
             {
                 FixAction(dragAction);
+                // Связи передвинутых элементов проложены заново: перемаркировка пересечений.
+                MarkIntersectionsOfConnections();
                 HasUnsavedChanges = true;
             }
 
@@ -1917,7 +1919,8 @@ namespace Tumbleweed.ViewModels
 
         /// <summary>
         /// Records a Properties step that holds only the old snapshots; Undo fills the New side. An
-        /// empty list records nothing.
+        /// empty list records nothing. Crossings are marked again, since moved items reroute their
+        /// connections.
         /// </summary>
         private void CheckModification(List<XElement> list)
         {
@@ -1929,6 +1932,7 @@ namespace Tumbleweed.ViewModels
                     action.Old.Add(item);
                 }
                 FixAction(action);
+                MarkIntersectionsOfConnections();
             }
         }
         #endregion
