@@ -41,6 +41,10 @@ namespace Tumbleweed.Tests
 
             var hash = new byte[Bytecode.SizeOfBytecodeHash];
             bytecode.CopyBytecodeHashTo(hash);
+            // При открытии проекта хэш берётся из сохранённого Project.Bytecode (ProjectViewModel.Initialize).
+            var reopenedHash = new byte[Bytecode.SizeOfBytecodeHash];
+            Bytecode.CopyBytecodeHash(bytes, Bytecode.OffsetOfBytecodeHash, reopenedHash, 0);
+            Assert.Equal(hash, reopenedHash);
             Assert.Equal(0, Bytecode.CompareBytecodeHashes(bytes, Bytecode.OffsetOfBytecodeHash, hash, 0));
             hash[0]++;
             Assert.NotEqual(0, Bytecode.CompareBytecodeHashes(bytes, Bytecode.OffsetOfBytecodeHash, hash, 0));
@@ -51,6 +55,8 @@ namespace Tumbleweed.Tests
             var argument = Assert.Single(bytecode.ToListOfFunctionArguments(ref offset));
             Assert.Equal((3, 1, FunctionalElement.DataType.Real), (argument.ElementIndexForBytecode, argument.OutputIndex, argument.DataType));
             Assert.Equal(bytes.Length, offset);
+            // Формат устройства: число аргументов, индекс элемента (4 байта), номер выхода, код типа (Float = 1).
+            Assert.Equal(new byte[] { 1, 3, 0, 0, 0, 1, 1 }, bytes.Skip(36 + 6 + 4 + 1));
         }
 
         // Переменные идут первыми в теле; чтение и запись по номеру должны пропускать счётчики

@@ -75,11 +75,10 @@ namespace Tumbleweed.Tests
             }
         }
 
-        // Второй, более короткий прогон заменяет файл .cff: конфигурация, заголовки разделов,
-        // число отсчётов и сами отсчёты FLOAT32 (номер, метка времени в мкс, аналоговые значения,
-        // дискретные каналы по 16 в слове).
+        // Файл .cff: конфигурация, заголовки разделов, число отсчётов и сами отсчёты FLOAT32 (номер,
+        // метка времени в мкс, аналоговые значения, дискретные каналы по 16 в слове).
         [Fact]
-        public void SecondRunReplacesLongerCffWithConfigurationHeadingsAndSamples()
+        public void CffCarriesConfigurationHeadingsAndSamplesOfEveryChannel()
         {
             string filename = TempName() + ".cff";
             Oscillogram.Configuration config = new Oscillogram.Configuration
@@ -87,12 +86,8 @@ namespace Tumbleweed.Tests
                 AnalogChannelInfo = new[] { new Oscillogram.AnalogChannelInfo { Name = "Щуп 1" } },
                 DigitalChannelInfo = Enumerable.Range(1, 17)
                     .Select(i => new Oscillogram.DigitalChannelInfo { Index = i, Name = "Щуп " + (i + 1) }).ToArray(),
-                SamplingIntervals = new[] { new Oscillogram.SamplingIntervalInfo { SampleRate = 100, LastSampleNumber = 3 } }
+                SamplingIntervals = new[] { new Oscillogram.SamplingIntervalInfo { SampleRate = 100, LastSampleNumber = 2 } }
             };
-            new Oscillogram().CreateSingleFile(filename, config,
-                new[] { new[] { 1f }, new[] { 2f }, new[] { 3f } }, new[] { new bool[17], new bool[17], new bool[17] });
-
-            config.SamplingIntervals[0].LastSampleNumber = 2;
             bool[] first = new bool[17], second = new bool[17];
             first[0] = first[16] = second[1] = true;
             Oscillogram record = new Oscillogram();
@@ -114,6 +109,37 @@ namespace Tumbleweed.Tests
             writer.Write(1); writer.Write(0); writer.Write(1.5f); writer.Write((ushort)0x0001); writer.Write((ushort)0x0001);
             writer.Write(2); writer.Write(10000); writer.Write(-2.25f); writer.Write((ushort)0x0002); writer.Write((ushort)0);
             Assert.Equal(expected.ToArray(), File.ReadAllBytes(filename));
+        }
+
+        // Моделирование (ProjectViewModel.ExecuteBytecode) ведёт осциллограф так: Start, CollectData
+        // в каждом цикле, Stop с числом отсчётов в секунду, Save. Второй, более короткий прогон того же
+        // осциллографа начинает запись заново и заменяет файл первого целиком.
+        [Fact]
+        public void SecondShorterSimulationRunReplacesTheCffOfTheFirst()
+        {
+            string filename = TempName() + ".cff";
+            Oscillograph oscillograph = new Oscillograph();
+            foreach (int numberOfCycles in new[] { 3, 2 })
+            {
+                oscillograph.Start();
+                for (int i = 0; i < numberOfCycles; i++)
+                {
+                    oscillograph.CollectData(new Bytecode());
+                }
+                oscillograph.Stop(1000.0 / 30);
+                oscillograph.Save(filename);
+            }
+
+            byte[] bytes = File.ReadAllBytes(filename);
+            Assert.StartsWith("--- file type: CFG ---\r\n,,2013\r\n0,0A,0D\r\n50\r\n1\r\n33.33333,        2\r\n",
+                Encoding.UTF8.GetString(bytes));
+
+            MemoryStream expected = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(expected);
+            writer.Write(Encoding.UTF8.GetBytes("\r\n--- file type: DAT FLOAT32: 000000016 ---\r\n"));
+            writer.Write(1); writer.Write(0);
+            writer.Write(2); writer.Write(30000);
+            Assert.Equal(expected.ToArray(), bytes.Skip(bytes.Length - (int)expected.Length));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Tumbleweed.Helpers;
 using Xunit;
 
@@ -17,6 +18,18 @@ namespace Tumbleweed.Tests
 
             Assert.Equal(1797210123L, unixTime);
             Assert.Equal(saved, Utils.UnixTimeToDateTime(unixTime));
+        }
+
+        // Текст вещественной константы или переменной приводится к разделителю культуры и
+        // разбирается в ней же (RealConstant.ToBytecode, Bytecode.Store, загрузка схемы через
+        // FloatingPointNumberStringConverter): точка и запятая заменяются обе, иначе "1,5" даёт 15.
+        [Fact]
+        public void BothDecimalSeparatorsBecomeTheSeparatorOfTheCulture()
+        {
+            CultureInfo russian = CultureInfo.GetCultureInfo("ru-RU");
+
+            Assert.Equal(1.5f, float.Parse(Utils.ReplaceNumberDecimalSeparator("1.5", russian), russian));
+            Assert.Equal(1.5f, float.Parse(Utils.ReplaceNumberDecimalSeparator("1,5", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
         }
     }
 }
