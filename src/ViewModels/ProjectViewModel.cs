@@ -337,7 +337,7 @@ namespace Tumbleweed.ViewModels
                             // Each element record starts with one function byte, which is skipped.
                             // The element returns the offset just past its own record.
                             var fe = Device.GetFunctionalElement(i);
-                            Log.Logger.Debug($"offset={offset}; fe function={state.BytecodeData[offset]}; " +
+                            Log.Logger.Debug($"offset={offset}; fe function={(offset < state.BytecodeData.Length ? state.BytecodeData[offset] : 0)}; " +
                                 $"functional element [{i}] - {((FunctionalElement)fe.Attributes).FunctionID}");
                             offset = fe.SetOutputStates(state.BytecodeData, offset + 1);
                         }
@@ -441,7 +441,7 @@ namespace Tumbleweed.ViewModels
                     for (int i = 0; i < number; i++)
                     {
                         var fe = Device.GetFunctionalElement(i);
-                        Log.Logger.Debug($"offset={feoffset}; fe function={bytecode.GetFunctionID(feoffset)}; " +
+                        Log.Logger.Debug($"offset={feoffset}; fe function={(feoffset < bytecode.Size ? bytecode.GetFunctionID(feoffset) : Bytecode.FunctionID.None)}; " +
                             $"functional element [{i}] - {((FunctionalElement)fe.Attributes).FunctionID}");
                         // Elements run in table order, each consuming its record and returning the
                         // next offset.
