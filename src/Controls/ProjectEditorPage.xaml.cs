@@ -75,14 +75,13 @@ namespace Tumbleweed.Controls
             // from these commands get the translated texts.
             InitializeComponent();
 
-            // AnewCheckAllSignals and ShowMessageWindow are executed with Application.Current.MainWindow
-            // as their target, so the page's bindings for them are added to that window too.
+            // AnewCheckAllSignals is executed with Application.Current.MainWindow as its target, so
+            // the page's binding for it is added to that window too.
             Loaded += (sender, e) =>
             {
                 foreach (CommandBinding binding in CommandBindings)
                 {
-                    if ((binding.Command == AnewCheckAllSignals || binding.Command == ShowMessageWindow) &&
-                        !Application.Current.MainWindow.CommandBindings.Contains(binding))
+                    if (binding.Command == AnewCheckAllSignals && !Application.Current.MainWindow.CommandBindings.Contains(binding))
                     {
                         Application.Current.MainWindow.CommandBindings.Add(binding);
                     }
@@ -554,7 +553,7 @@ namespace Tumbleweed.Controls
                 // The popup is cleared before the result message box so the two do not show
                 // together.
                 this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(() => {
-                    ShowMessageWindow.Execute(string.Empty, Application.Current.MainWindow);
+                    ShowMessageWindow.Execute(string.Empty, this);
                 }));
 
                 if (errorList.Count == 0)

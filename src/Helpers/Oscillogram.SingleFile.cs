@@ -22,13 +22,13 @@ namespace Tumbleweed.Helpers
         {
             CopyConfig(newConfig, Config);
 
-            ReturnCode returnCode = WriteConfigFileToBuffer(out byte[] buffer, out _);
-            if (returnCode == ReturnCode.SUCCESS)
+            ReturnCode returnCode;
+            using (FileStream fileStream = File.Create(filename))
             {
-                using (FileStream fileStream = File.Create(filename))
+                WriteConfigSectionHeadingToFile(fileStream);
+                returnCode = WriteConfigFile(fileStream);
+                if (returnCode == ReturnCode.SUCCESS)
                 {
-                    WriteConfigSectionHeadingToFile(fileStream);
-                    fileStream.Write(buffer, 0, buffer.Length);
                     WriteInfSectionHeadingToFile(fileStream);
                     WriteHdrSectionHeadingToFile(fileStream);
                     WriteDataSectionHeadingToFile(fileStream, out _);
@@ -62,7 +62,6 @@ namespace Tumbleweed.Helpers
                             writer.Write(word);
                         }
                     }
-                    writer.Flush();
                 }
             }
 

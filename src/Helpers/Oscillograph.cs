@@ -27,7 +27,7 @@ namespace Tumbleweed.Helpers
         /// </summary>
         public void Start()
         {
-            IEnumerable<Channel> channels = Channels.Where(channel => channel.Probe.Diagram.Device.Items.Contains(channel.Probe)).OrderBy(channel => channel.Index);
+            IEnumerable<Channel> channels = Channels.Where(channel => channel.Probe.Diagram.Device.Items.Contains(channel.Probe)).OrderBy(channel => channel.Index).ToList();
             digitalChannels = channels.Where(channel => channel.Probe.DataType == FunctionalElement.DataType.Boolean).ToList();
             analogChannels = channels.Where(channel => channel.Probe.DataType == FunctionalElement.DataType.Integer ||
                                                        channel.Probe.DataType == FunctionalElement.DataType.Real).ToList();

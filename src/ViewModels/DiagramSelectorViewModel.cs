@@ -14,10 +14,8 @@ namespace Tumbleweed.ViewModels
     {
         private const string ItemName = "Selector";
 
-        // Input connector indices
-        public const int FirstInputIndex = 0;
+        // Input connector index of the condition
         public const int ConditionInputIndex = 1;
-        public const int SecondInputIndex = 2;
 
         public DiagramSelectorViewModel(DiagramViewModel parentDiagram)
             : base(parentDiagram)

@@ -1420,18 +1420,10 @@ namespace Tumbleweed.ViewModels
                     Items.Add(item);
                 }
             }
+            foreach (var name in new[] { "Connection", "OscillographProbe" })
             foreach (var xel in list)
             {
-                if (xel.Name == "Connection")
-                {
-                    item = DiagramItemViewModelBase.Create(xel, this);
-                    item.DiagramItemPropertyChangingEvent += HandleDiagramItemPropertyChangingEvent;
-                    Items.Add(item);
-                }
-            }
-            foreach (var xel in list)
-            {
-                if (xel.Name == "OscillographProbe")
+                if (xel.Name == name)
                 {
                     item = DiagramItemViewModelBase.Create(xel, this);
                     item.DiagramItemPropertyChangingEvent += HandleDiagramItemPropertyChangingEvent;
