@@ -13,8 +13,8 @@ using Tumbleweed.Stubs;
 namespace Tumbleweed.Example
 {
     /// <summary>
-    /// Простейший хост редактора: одно окно со страницей ProjectEditorPage. Проект читается из файла,
-    /// названного в командной строке (по умолчанию project.xml), и сохраняется в него же.
+    /// The simplest host of the editor: one window with the ProjectEditorPage. The project is read from
+    /// the file named on the command line (project.xml by default) and saved back to it.
     /// </summary>
     static class Program
     {
@@ -68,7 +68,7 @@ namespace Tumbleweed.Example
                 }
                 return true;
             };
-            // Заглушка исполняет последнюю сохранённую программу; без неё запускать нечего.
+            // The stub runs the last saved program; without one there is nothing to run.
             page.Editor.ExecuteCommand = command =>
             {
                 if (command == AlgorithmEditor.Command.Stop)
@@ -92,13 +92,22 @@ namespace Tumbleweed.Example
                     {
                         ApplicationCommands.Save.Execute(null, page);
                     }
-                    // «Продолжить», как и несостоявшееся сохранение, оставляет окно открытым.
+                    // "Continue", like a save that did not happen, keeps the window open.
                     e.Cancel = result == MessageExitDialog.Result.ContinueEditing ||
                         (result == MessageExitDialog.Result.Save && page.Editor.HasUnsavedChanges);
                 }
             };
 
-            page.Editor.OpenProject(project);
+            try
+            {
+                page.Editor.OpenProject(project);
+            }
+            catch (AlgorithmEditor.Exception ex)
+            {
+                // Damaged diagram data (CRC mismatch, invalid structure): the editor's message says why.
+                MessageBox.Show(ex.Message, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
+            }
             app.Run(window);
         }
     }

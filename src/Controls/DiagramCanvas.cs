@@ -239,6 +239,11 @@ namespace Tumbleweed.Controls
                           Math.Floor(point.Y / DiagramViewModel.GridCellHeight) * DiagramViewModel.GridCellHeight, 0, 0);
 
         /// <summary>
+        /// The floating editor while it is shown, else null.
+        /// </summary>
+        internal FrameworkElement FloatingEditor => floatingEditor?.Child;
+
+        /// <summary>
         /// Shows the item's attributes beside it, until the next click on the sheet.
         /// </summary>
         internal void ShowFloatingItemAttributeEditor(DiagramEntityViewModel item)
@@ -246,7 +251,8 @@ namespace Tumbleweed.Controls
             Remove(ref floatingEditor);
             var editor = new FloatingPropertyEditor { DataContext = item, Background = SystemColors.ControlBrush,
                                                       Margin = new Thickness(item.Left + item.Width + SnapDistance, item.Top, 0, 0) };
-            editor.PropertyEditorFloatingContent.Content = item.Attributes;
+            // Bound, so that Undo and Redo, which replace the item's Attributes, show in the editor.
+            editor.PropertyEditorFloatingContent.SetBinding(ContentControl.ContentProperty, nameof(item.Attributes));
             floatingEditor = Show(editor, true);
         }
 

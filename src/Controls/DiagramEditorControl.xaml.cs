@@ -38,7 +38,7 @@ namespace Tumbleweed.Controls
             // Text boxes keep arrow keys and Escape for caret movement and editing, rather than
             // moving parts; so do the fields of the floating editor, which lies over the canvas in
             // the scroll viewer, not in the canvas.
-            if (e.OriginalSource is TextBox || (EditorScrollViewer.IsKeyboardFocusWithin && !DiagramEditorZoomBox.EditorCanvas.IsKeyboardFocusWithin))
+            if (e.OriginalSource is TextBox || DiagramEditorZoomBox.EditorCanvas.FloatingEditor?.IsKeyboardFocusWithin == true)
             {
                 return;
             }
@@ -102,7 +102,9 @@ namespace Tumbleweed.Controls
 
         private void DiagramEditor_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            ((UIElement)sender).Focus();
+            // A click inside the floating editor, its drop-downs included, keeps its focus there.
+            if (DiagramEditorZoomBox.EditorCanvas.FloatingEditor?.IsMouseOver != true)
+                ((UIElement)sender).Focus();
 
             if (e.ChangedButton == MouseButton.Middle)
             {

@@ -137,7 +137,8 @@ namespace Tumbleweed.Controls
             if (vm != null)
             {
                 PropertyEditor.DataContext = vm;
-                PropertyEditorContent.Content = vm.Attributes;
+                // Bound, so that Undo and Redo, which replace the item's Attributes, show in the editor.
+                PropertyEditorContent.SetBinding(ContentControl.ContentProperty, nameof(vm.Attributes));
 
                 // When focus is inside the property editor while its content is replaced, focus is
                 // moved on to the right so it does not stay on an element of the old content.
@@ -398,6 +399,8 @@ namespace Tumbleweed.Controls
                     "Предупреждение", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.Yes)
                 {
                     ProjectVM.Device.RemoveDiagram(currentDiagramVM);
+                    // Removing a tab left of the selected one shifts the index without SelectionChanged.
+                    Editor?.NotifyPropertyChanged(nameof(AlgorithmEditor.SelectedDiagramIndex));
                 }
             }
             else
@@ -420,7 +423,7 @@ namespace Tumbleweed.Controls
                 // Adding to DiagramCollection goes through the bound TabControl and may raise
                 // SelectionChanged, which reads the flag set above.
                 ProjectVM.Device.AddDiagram(new DiagramViewModel(ProjectVM.Device));
-                // Если выбор вкладки при добавлении не сменился, флаг не должен отменить следующий выбор пользователя.
+                // If adding did not change the tab selection, the flag must not undo the user's next selection.
                 _isNewDiagramAdded = false;
             }
         }

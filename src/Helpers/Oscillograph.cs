@@ -89,6 +89,13 @@ namespace Tumbleweed.Helpers
         static string GetOutputValue(Bytecode bytecode, DiagramProbeViewModel probe)
         {
             ConnectorViewModel source = probe.Connection.SourceConnector;
+            // An internal source has no record of its own: its value is that of the output feeding
+            // its internal sink, followed along chains of internal signals as the compiler rewires them.
+            while (source.ParentElement.Attributes is InternalSourceSignal input)
+            {
+                DiagramEntityViewModel sink = input.AssociatedOutput.DiagramEntity;
+                source = probe.Diagram.Device.Connections.First(connection => connection.IsConnectedToInput((DiagramFunctionalElementViewModel)sink)).SourceConnector;
+            }
             int offset = bytecode.GetFunctionalElementOffset(((FunctionalElement)source.ParentElement.Attributes).IndexForBytecode);
             return source.ParentElement.GetOutputValue(bytecode, offset, source.Index);
         }

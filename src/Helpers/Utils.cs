@@ -8,8 +8,7 @@ using System.Windows;
 namespace Tumbleweed.Helpers
 {
     /// <summary>
-    /// Общие вспомогательные функции: дамп байтов, время Unix, разделитель дробной части и поиск
-    /// в визуальном дереве.
+    /// Common helpers: byte dump, Unix time, decimal separator and visual-tree search.
     /// </summary>
     public static class Utils
     {
@@ -19,7 +18,7 @@ namespace Tumbleweed.Helpers
         }
 
         /// <summary>
-        /// Байты с index по index + count - 1 через пробел, по 16 в строке.
+        /// Bytes index to index + count - 1, separated by spaces, 16 to a line.
         /// </summary>
         public static string DumpBytes(byte[] bytes, string format, int index, int count)
         {
@@ -39,7 +38,7 @@ namespace Tumbleweed.Helpers
         }
 
         /// <summary>
-        /// Секунды от 1970-01-01 UTC в дату UTC.
+        /// Seconds since 1970-01-01 UTC to a UTC date.
         /// </summary>
         public static DateTime UnixTimeToDateTime(long unixTime)
         {
@@ -52,7 +51,7 @@ namespace Tumbleweed.Helpers
         }
 
         /// <summary>
-        /// Заменяет точку и запятую в числе на разделитель дробной части культуры.
+        /// Replaces the point and the comma in a number with the culture's decimal separator.
         /// </summary>
         public static string ReplaceNumberDecimalSeparator(string number, CultureInfo culture)
         {
@@ -63,7 +62,7 @@ namespace Tumbleweed.Helpers
         }
 
         /// <summary>
-        /// Первый потомок типа T в визуальном дереве ниже элемента (обход в ширину), или null.
+        /// The first descendant of type T in the visual tree below the element (breadth-first), or null.
         /// </summary>
         public static T GetFirstChild<T>(this DependencyObject element)
         {
@@ -71,10 +70,12 @@ namespace Tumbleweed.Helpers
         }
 
         /// <summary>
-        /// Все потомки типа T в визуальном дереве ниже элемента, в порядке обхода в ширину.
+        /// All descendants of type T in the visual tree below the element, breadth-first; none below null.
         /// </summary>
         public static IEnumerable<T> GetChildren<T>(this DependencyObject element)
         {
+            if (element == null)
+                yield break;
             Queue<DependencyObject> queue = new Queue<DependencyObject>();
             queue.Enqueue(element);
             while (queue.Count > 0)

@@ -16,6 +16,7 @@ namespace Tumbleweed.ViewModels
             {
                 if (text != value)
                 {
+                    NotifyPropertyChanging(TextAttributeName);
                     text = value;
                     // The attribute name doubles as the property name in the change notification,
                     // so listeners receive "Text".

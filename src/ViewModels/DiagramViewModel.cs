@@ -1209,6 +1209,7 @@ namespace Tumbleweed.ViewModels
                     Device.InitializeLinksBetweenInternalSignals();
                     Device.CheckAllSignals();
                     Device.InitializeVariableValues();
+                    MarkIntersectionsOfConnections();
                     isItemChanged = false;
                 }
             }
@@ -1216,7 +1217,7 @@ namespace Tumbleweed.ViewModels
             if (isItemChanged)
             {
                 FixAction(dragAction);
-                // Связи передвинутых элементов проложены заново: перемаркировка пересечений.
+                // The moved elements' connections are routed anew: their crossings are marked again.
                 MarkIntersectionsOfConnections();
                 HasUnsavedChanges = true;
             }
@@ -1543,7 +1544,7 @@ namespace Tumbleweed.ViewModels
 
             // Маркировка соединений.
             MarkIntersectionsOfConnections();
-            // Связанности между внутренними сигналами и значения переменных, как при загрузке.
+            // Links between internal signals and variable values, as on loading.
             Device.InitializeLinksBetweenInternalSignals();
             Device.InitializeVariableValues();
 

@@ -154,9 +154,11 @@ namespace Tumbleweed.ViewModels
                 this.algorithmEditor = algorithmEditor;
 
                 SignalListViewModel.Initialize(project);
-                // Каналы осциллографа принадлежат щупам открываемого проекта.
+                // The oscillograph's channels belong to the probes of the project being opened.
                 Oscillograph = new Oscillograph();
                 Device = new DeviceViewModel(this, project);
+                // A new device starts in Editing; the mode the host sees follows it.
+                OperationMode = Device.OperationMode;
 
                 // With no bytecode, the hash of empty bytecode is stored, so a reported state
                 // still has something to be compared against.
@@ -372,24 +374,24 @@ namespace Tumbleweed.ViewModels
                 // saved.
                 var numberOfCycles = Device.Simulator.SimulationDurationMs / Device.Simulator.CycleDurationMs;
 
-                TypeOfOperationMode prevOperationMode = Device.OperationMode;
-                // The previous mode is restored only when the run completes.
-                Device.OperationMode = TypeOfOperationMode.Simulation;
-
-                Log.Logger.Debug($"ProjectViewModel.ExecuteBytecode(): OperationMode={Device.OperationMode}");
-
                 try
                 {
                     var errors = new List<DiagramViewModel.Exception>();
                     var compiler = new DiagramCompiler(Device);
                     bytecode = compiler.Compile(errors);
-                    // С ошибками байт-код пуст: моделировать нечего.
+                    // With errors the bytecode is empty: there is nothing to simulate.
                     if (errors.Count > 0) throw errors[0];
                 }
                 catch (Exception ex)
                 {
                     throw new AlgorithmEditor.CompilerError(ex.Message);
                 }
+
+                TypeOfOperationMode prevOperationMode = Device.OperationMode;
+                // The previous mode is restored only when the run completes.
+                Device.OperationMode = TypeOfOperationMode.Simulation;
+
+                Log.Logger.Debug($"ProjectViewModel.ExecuteBytecode(): OperationMode={Device.OperationMode}");
 
                 Log.Logger.Debug($"Bytecode {{");
                 Log.Logger.Debug($"{bytecode}");
