@@ -7,7 +7,7 @@ namespace Tumbleweed
 {
     /// <summary>
     /// Селектор контентных представлений для графических объектов в редакторе схем.  
-    /// Использует стили словаря библиотеки Resources/TumbleweedResources.xaml (на уровне приложения)
+    /// Uses the styles of the library dictionary Resources/TumbleweedResources.xaml (application level)
     /// </summary>
     public class DiagramItemsControlItemStyleSelector : StyleSelector
     { 

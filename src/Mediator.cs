@@ -5,8 +5,8 @@ using System.Reflection;
 namespace Tumbleweed
 {
     /// <summary>
-    /// Единственный посредник. Хранит методы зарегистрированных объектов как WeakAction, поэтому
-    /// не удерживает сами объекты от сборки мусора.
+    /// The single mediator. Holds the methods of registered objects as WeakAction, so it
+    /// does not keep the objects themselves from garbage collection.
     /// </summary>
     internal sealed class Mediator
     {
@@ -19,8 +19,8 @@ namespace Tumbleweed
         }
 
         /// <summary>
-        /// Запоминает открытые методы объекта без параметров и результата; записи собранных
-        /// объектов при этом удаляются.
+        /// Remembers the object's public methods without parameters or result; entries of collected
+        /// objects are removed along the way.
         /// </summary>
         public void Register(object target)
         {

@@ -1,5 +1,5 @@
-// Заглушка: простая замена контроллера для примера-хоста, а не драйвер устройства.
-// Она ничего не исполняет, а лишь сообщает редактору состояние данной ей программы.
+// Stub: a simple stand-in for the controller for the example host, not a device driver.
+// It executes nothing; it only reports to the editor the state of the program given to it.
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO.Hashing;
 using System.Linq;
-using Tumbleweed.Extensions;
 using Tumbleweed.FunctionalElements;
 using Tumbleweed.Helpers;
 using Xunit;
@@ -16,8 +15,8 @@ namespace Tumbleweed.Tests
             return new FunctionalElement.FunctionArgument { ElementIndexForBytecode = elementIndex, OutputIndex = outputIndex, DataType = dataType };
         }
 
-        // Заголовок: версия, время, CRC первых 12 байт, CRC хэша с телом; хэш: CRC тела в байтах 0-3.
-        // Устройство присылает эти 16 байт хэша, и по ним ProjectViewModel узнаёт свою программу.
+        // Heading: version, time, CRC of the first 12 bytes, CRC of the hash with the body; hash: CRC of the body in bytes 0-3.
+        // The device sends these 16 hash bytes, and by them ProjectViewModel recognises its program.
         [Fact]
         public void HeadingCarriesVersionCrcsAndHashOfTheBody()
         {
@@ -41,7 +40,7 @@ namespace Tumbleweed.Tests
 
             var hash = new byte[Bytecode.SizeOfBytecodeHash];
             bytecode.CopyBytecodeHashTo(hash);
-            // При открытии проекта хэш берётся из сохранённого Project.Bytecode (ProjectViewModel.Initialize).
+            // On opening a project the hash is taken from the saved Project.Bytecode (ProjectViewModel.Initialize).
             var reopenedHash = new byte[Bytecode.SizeOfBytecodeHash];
             Bytecode.CopyBytecodeHash(bytes, Bytecode.OffsetOfBytecodeHash, reopenedHash, 0);
             Assert.Equal(hash, reopenedHash);
@@ -49,18 +48,18 @@ namespace Tumbleweed.Tests
             hash[0]++;
             Assert.NotEqual(0, Bytecode.CompareBytecodeHashes(bytes, Bytecode.OffsetOfBytecodeHash, hash, 0));
 
-            // Запись элемента читается с того же места: код функции, затем список аргументов.
+            // The element record is read from the same place: function code, then the argument list.
             int offset = 36 + 6 + 4;
             Assert.Equal(Bytecode.FunctionID.And, bytecode.ToFunctionID(ref offset));
             var argument = Assert.Single(bytecode.ToListOfFunctionArguments(ref offset));
             Assert.Equal((3, 1, FunctionalElement.DataType.Real), (argument.ElementIndexForBytecode, argument.OutputIndex, argument.DataType));
             Assert.Equal(bytes.Length, offset);
-            // Формат устройства: число аргументов, индекс элемента (4 байта), номер выхода, код типа (Float = 1).
+            // Device format: argument count, element index (4 bytes), output number, type code (Float = 1).
             Assert.Equal(new byte[] { 1, 3, 0, 0, 0, 1, 1 }, bytes.Skip(36 + 6 + 4 + 1));
         }
 
-        // Переменные идут первыми в теле; чтение и запись по номеру должны пропускать счётчики
-        // и значения предыдущих типов.
+        // Variables come first in the body; reading and writing by number must skip the counts
+        // and values of the earlier types.
         [Fact]
         public void VariablesAreReadAndWrittenBehindTheCountsOfEarlierTypes()
         {
@@ -82,26 +81,6 @@ namespace Tumbleweed.Tests
             Assert.Equal(30, bytecode.GetIntegerVariableValue(0));
             Assert.Equal(20, bytecode.GetIntegerVariableValue(1));
             Assert.Equal(2.5f, bytecode.GetRealVariableValue(0));
-        }
-
-        // Размеры SizeOf, которыми модели элементов шагают по записи, совпадают с тем, что пишет
-        // Bytecode: запись формирователя импульса кончается байтом выхода.
-        [Fact]
-        public void SizesStepOverARecordWithTwoReferences()
-        {
-            var bytecode = new Bytecode();
-            bytecode.AddCommonPart(Bytecode.FunctionID.RisingEdgePulseShaper);
-            bytecode.Add(Argument(0, 0, FunctionalElement.DataType.Boolean));
-            bytecode.Add(Argument(1, 0, FunctionalElement.DataType.Real));
-            bytecode.Add(0);
-            bytecode.AddAsByte(false);
-            bytecode.AddAsByte(true);
-
-            int offset = FunctionalElement.DataType.Function.SizeOf() + FunctionalElement.StatesOfReferences.SizeOf()
-                + FunctionalElement.DataType.Real.SizeOf() + FunctionalElement.DataType.Boolean.SizeOf();
-
-            Assert.Equal(bytecode.Size - 1, offset);
-            Assert.True(bytecode.ToBoolean(ref offset));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -11,7 +12,7 @@ namespace Tumbleweed.Tests
     {
         static string TempName() => Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 
-        // Каждое поле, которое пишет WriteConfigFile, отличается здесь от значения по умолчанию.
+        // Every field that WriteConfigFile writes differs here from its default value.
         static Oscillogram.Configuration MakeConfiguration(Oscillogram.RevisionYearID revision)
         {
             Oscillogram.Timestamp time = new Oscillogram.Timestamp
@@ -50,8 +51,8 @@ namespace Tumbleweed.Tests
             };
         }
 
-        // Create заменяет прежнюю, более длинную запись, а Open читает её конфигурацию обратно:
-        // прочитанная конфигурация пишется в точности в тот же файл .cfg.
+        // Create replaces an older, longer record, and Open reads its configuration back:
+        // the configuration read is written to exactly the same .cfg file.
         [Fact]
         public void CreateReplacesOlderRecordAndOpenReadsItsConfigurationBack()
         {
@@ -75,45 +76,55 @@ namespace Tumbleweed.Tests
             }
         }
 
-        // Файл .cff: конфигурация, заголовки разделов, число отсчётов и сами отсчёты FLOAT32 (номер,
-        // метка времени в мкс, аналоговые значения, дискретные каналы по 16 в слове).
+        // The .cff file: configuration, section headings, sample count and the FLOAT32 samples (number,
+        // timestamp in µs, analog values, digital channels 16 per word).
         [Fact]
         public void CffCarriesConfigurationHeadingsAndSamplesOfEveryChannel()
         {
-            string filename = TempName() + ".cff";
-            Oscillogram.Configuration config = new Oscillogram.Configuration
+            // Under a comma-decimal culture the .cfg numbers must still be written with a point.
+            CultureInfo previousCulture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+            try
             {
-                AnalogChannelInfo = new[] { new Oscillogram.AnalogChannelInfo { Name = "Щуп 1" } },
-                DigitalChannelInfo = Enumerable.Range(1, 17)
-                    .Select(i => new Oscillogram.DigitalChannelInfo { Index = i, Name = "Щуп " + (i + 1) }).ToArray(),
-                SamplingIntervals = new[] { new Oscillogram.SamplingIntervalInfo { SampleRate = 100, LastSampleNumber = 2 } }
-            };
-            bool[] first = new bool[17], second = new bool[17];
-            first[0] = first[16] = second[1] = true;
-            Oscillogram record = new Oscillogram();
-            Assert.Equal(Oscillogram.ReturnCode.SUCCESS,
-                record.CreateSingleFile(filename, config, new[] { new[] { 1.5f }, new[] { -2.25f } }, new[] { first, second }));
+                string filename = TempName() + ".cff";
+                Oscillogram.Configuration config = new Oscillogram.Configuration
+                {
+                    AnalogChannelInfo = new[] { new Oscillogram.AnalogChannelInfo { Name = "Щуп 1", A = 0.5 } },
+                    DigitalChannelInfo = Enumerable.Range(1, 17)
+                        .Select(i => new Oscillogram.DigitalChannelInfo { Index = i, Name = "Щуп " + (i + 1) }).ToArray(),
+                    SamplingIntervals = new[] { new Oscillogram.SamplingIntervalInfo { SampleRate = 100, LastSampleNumber = 2 } }
+                };
+                bool[] first = new bool[17], second = new bool[17];
+                first[0] = first[16] = second[1] = true;
+                Oscillogram record = new Oscillogram();
+                Assert.Equal(Oscillogram.ReturnCode.SUCCESS,
+                    record.CreateSingleFile(filename, config, new[] { new[] { 1.5f }, new[] { -2.25f } }, new[] { first, second }));
 
-            record.WriteConfigFileToBuffer(out byte[] cfg, out _);
-            string cfgText = Encoding.UTF8.GetString(cfg);
-            Assert.Contains("\r\n18,1A,17D\r\n", cfgText);
-            Assert.Contains("\r\n100,        2\r\n", cfgText);
-            Assert.EndsWith("\r\nfloat32\r\n1\r\n0,0\r\n0,0\r\n", cfgText);
+                record.WriteConfigFileToBuffer(out byte[] cfg, out _);
+                string cfgText = Encoding.UTF8.GetString(cfg);
+                Assert.Contains("\r\n18,1A,17D\r\n1,Щуп 1,,,,0.5,0,0,0,0,", cfgText);
+                Assert.Contains("\r\n100,        2\r\n", cfgText);
+                Assert.EndsWith("\r\nfloat32\r\n1\r\n0,0\r\n0,0\r\n", cfgText);
 
-            MemoryStream expected = new MemoryStream();
-            BinaryWriter writer = new BinaryWriter(expected);
-            writer.Write(Encoding.UTF8.GetBytes("--- file type: CFG ---\r\n"));
-            writer.Write(cfg);
-            writer.Write(Encoding.UTF8.GetBytes("\r\n--- file type: INF ---\r\n\r\n--- file type: HDR ---\r\n" +
-                                                "\r\n--- file type: DAT FLOAT32: 000000032 ---\r\n"));
-            writer.Write(1); writer.Write(0); writer.Write(1.5f); writer.Write((ushort)0x0001); writer.Write((ushort)0x0001);
-            writer.Write(2); writer.Write(10000); writer.Write(-2.25f); writer.Write((ushort)0x0002); writer.Write((ushort)0);
-            Assert.Equal(expected.ToArray(), File.ReadAllBytes(filename));
+                MemoryStream expected = new MemoryStream();
+                BinaryWriter writer = new BinaryWriter(expected);
+                writer.Write(Encoding.UTF8.GetBytes("--- file type: CFG ---\r\n"));
+                writer.Write(cfg);
+                writer.Write(Encoding.UTF8.GetBytes("\r\n--- file type: INF ---\r\n\r\n--- file type: HDR ---\r\n" +
+                                                    "\r\n--- file type: DAT FLOAT32: 000000032 ---\r\n"));
+                writer.Write(1); writer.Write(0); writer.Write(1.5f); writer.Write((ushort)0x0001); writer.Write((ushort)0x0001);
+                writer.Write(2); writer.Write(10000); writer.Write(-2.25f); writer.Write((ushort)0x0002); writer.Write((ushort)0);
+                Assert.Equal(expected.ToArray(), File.ReadAllBytes(filename));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = previousCulture;
+            }
         }
 
-        // Моделирование (ProjectViewModel.ExecuteBytecode) ведёт осциллограф так: Start, CollectData
-        // в каждом цикле, Stop с числом отсчётов в секунду, Save. Второй, более короткий прогон того же
-        // осциллографа начинает запись заново и заменяет файл первого целиком.
+        // Simulation (ProjectViewModel.ExecuteBytecode) drives the oscillograph like this: Start, CollectData
+        // in every cycle, Stop with the samples per second, Save. A second, shorter run of the same
+        // oscillograph starts recording anew and replaces the first run's file entirely.
         [Fact]
         public void SecondShorterSimulationRunReplacesTheCffOfTheFirst()
         {

@@ -9,11 +9,11 @@ namespace Tumbleweed.Tests
 {
     public class SignalListTests
     {
-        // При открытии проекта (ProjectViewModel.Initialize) блок входного сигнала находит номер
-        // своего сигнала по типу и SignalID из файла (Signal.FromXElement), а компилятор по этому
-        // номеру пишет SignalID в байт-код (SourceSignal.ToBytecode). Номер должен вести обратно к
-        // тому же сигналу: нумерация сквозная по обоим спискам, одинаковые ID дискретного и
-        // аналогового сигналов не путаются, и от прежде открытого проекта ничего не остаётся.
+        // On opening a project (ProjectViewModel.Initialize) an input signal block finds the number
+        // of its signal by kind and SignalID from the file (Signal.FromXElement), and the compiler uses that
+        // number to write the SignalID into the bytecode (SourceSignal.ToBytecode). The number must lead back to
+        // the same signal: numbering runs through both lists, equal IDs of a digital and an
+        // analog signal are not confused, and nothing is left over from a previously opened project.
         [Fact]
         public void ElementIndexLeadsBackToTheSignalOfItsKindAndId()
         {

@@ -7,8 +7,8 @@ namespace Tumbleweed.Tests
 {
     public class UtilsTests
     {
-        // Заголовок схемы хранит время сохранения в секундах Unix (DeviceViewModel.XmlDataToBytes),
-        // а при открытии читает его обратно.
+        // The diagram heading stores the save time in Unix seconds (DeviceViewModel.XmlDataToBytes),
+        // and reads it back on opening.
         [Fact]
         public void UnixTimeRoundTripKeepsTheSecond()
         {
@@ -20,9 +20,9 @@ namespace Tumbleweed.Tests
             Assert.Equal(saved, Utils.UnixTimeToDateTime(unixTime));
         }
 
-        // Текст вещественной константы или переменной приводится к разделителю культуры и
-        // разбирается в ней же (RealConstant.ToBytecode, Bytecode.Store, загрузка схемы через
-        // FloatingPointNumberStringConverter): точка и запятая заменяются обе, иначе "1,5" даёт 15.
+        // The text of a real constant or variable is brought to the culture's separator and
+        // parsed in that culture (RealConstant.ToBytecode, Bytecode.Store, diagram loading via
+        // FloatingPointNumberStringConverter): both dot and comma are replaced, otherwise "1,5" gives 15.
         [Fact]
         public void BothDecimalSeparatorsBecomeTheSeparatorOfTheCulture()
         {

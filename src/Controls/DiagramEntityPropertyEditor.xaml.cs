@@ -24,7 +24,7 @@ namespace Tumbleweed.Controls
         }
 
         /// <summary>
-        /// Выбор сигнала устройства для входного сигнала: результат - ElementIndex сигнала.
+        /// Picks a device signal for the input signal: the result is the signal's ElementIndex.
         /// </summary>
         private void SelectSignal_Click(object sender, RoutedEventArgs e)
         {
@@ -35,7 +35,7 @@ namespace Tumbleweed.Controls
         }
 
         /// <summary>
-        /// Связывает внутренний вход с выбранным внутренним выходом.
+        /// Associates the internal input with the chosen internal output.
         /// </summary>
         private void SelectInternalSinkSignal_Click(object sender, RoutedEventArgs e)
         {
@@ -44,13 +44,13 @@ namespace Tumbleweed.Controls
             if (dialog.ShowDialog() == true && dialog.SelectedItem is InternalSinkSignal output)
             {
                 output.AssociateWithInput(input);
-                // Связь сохраняется в XML входа, но в историю не записывается: схема помечается изменённой.
+                // The link is saved in the input's XML but not recorded in history: the diagram is marked changed.
                 input.DiagramEntity.Diagram.HasUnsavedChanges = true;
             }
         }
 
         /// <summary>
-        /// Связывает значение переменной с выбранной переменной.
+        /// Associates the variable value with the chosen variable.
         /// </summary>
         private void SelectVariable_Click(object sender, RoutedEventArgs e)
         {

@@ -4,12 +4,12 @@ using Tumbleweed.FunctionalElements;
 namespace Tumbleweed.Extensions
 {
     /// <summary>
-    /// Размеры полей записи элемента, которую пишет ToBytecode.
+    /// Sizes of the fields of the element record that ToBytecode writes.
     /// </summary>
     internal static class DataTypeExtensions
     {
         /// <summary>
-        /// Boolean и код функции занимают 1 байт, Integer и Real - 4 байта.
+        /// Boolean and the function code take 1 byte, Integer and Real 4 bytes.
         /// </summary>
         public static int SizeOf(this FunctionalElement.DataType dataType)
         {

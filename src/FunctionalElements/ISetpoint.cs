@@ -1,7 +1,7 @@
 namespace Tumbleweed.FunctionalElements
 {
     /// <summary>
-    /// Вид уставки, к которой привязан элемент.
+    /// Kind of setpoint the element is bound to.
     /// </summary>
     internal enum SetpointType
     {
@@ -9,7 +9,7 @@ namespace Tumbleweed.FunctionalElements
     }
 
     /// <summary>
-    /// Элемент, привязанный к уставке по её идентификатору.
+    /// An element bound to a setpoint by its identifier.
     /// </summary>
     internal interface ISetpoint
     {

@@ -1,7 +1,7 @@
 namespace Tumbleweed.FunctionalElements.SwitchTypes
 {
     /// <summary>
-    /// Тип включателя; сохраняется в XML по имени.
+    /// Switch type; saved to XML by name.
     /// </summary>
     internal enum SwitchType
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Tumbleweed.Helpers
 {
     /// <summary>
-    /// Дерево, по которому можно пройти вниз (Children) и вверх (Parent).
+    /// A tree that can be walked down (Children) and up (Parent).
     /// </summary>
     public interface ILinqTree<T>
     {

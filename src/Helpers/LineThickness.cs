@@ -1,14 +1,14 @@
 namespace Tumbleweed.Helpers
 {
     /// <summary>
-    /// Толщины линий по индексу, как DashStyles для штрихов.
+    /// Line thicknesses by index, like DashStyles for dashes.
     /// </summary>
     public class LineThickness
     {
         private static readonly double[] thicknesses = { 1, 2, 3, 4, 5 };
 
         /// <summary>
-        /// Индекс вне таблицы даёт null.
+        /// An index outside the table gives null.
         /// </summary>
         public static double? GetThicknessByIndex(int index)
         {
@@ -20,7 +20,7 @@ namespace Tumbleweed.Helpers
         }
 
         /// <summary>
-        /// Только точное совпадение, иначе null.
+        /// Exact match only, otherwise null.
         /// </summary>
         public static int? GetIndexByThickness(double thickness)
         {

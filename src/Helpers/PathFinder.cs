@@ -6,24 +6,24 @@ using Tumbleweed.ViewModels;
 namespace Tumbleweed.Helpers
 {
     /// <summary>
-    /// Прокладка соединения из отрезков под прямым углом от выхода ко входу или к указателю мыши.
+    /// Routes a connection of right-angled segments from an output to an input or to the mouse pointer.
     /// </summary>
     internal static class PathFinder
     {
         /// <summary>
-        /// Длина отрезка, которым линия выходит из коннектора при обходе элементов.
+        /// Length of the segment by which the line leaves a connector when going around elements.
         /// </summary>
         private const double Margin = 10;
 
         /// <summary>
-        /// Каждый вызов возвращает новый список. Без последнего отрезка (showLastLine = false) линия
-        /// кончается на отступе перед коннектором-приёмником.
+        /// Each call returns a new list. Without the last segment (showLastLine = false) the line
+        /// ends at the margin before the sink connector.
         /// </summary>
         public static List<Point> GetConnectionLine(ConnectorInfo source, ConnectorInfo sink, bool showLastLine)
         {
             Point start = source.Position;
             Point end = sink.Position;
-            // Коннектор слева смотрит влево (-1), остальные вправо (+1)
+            // A connector on the left faces left (-1), the others right (+1)
             double sourceDirection = source.Orientation == ConnectorViewModel.ConnectorOrientation.Left ? -1 : 1;
             double sinkDirection = sink.Orientation == ConnectorViewModel.ConnectorOrientation.Left ? -1 : 1;
             Point startOut = new Point(start.X + sourceDirection * Margin, start.Y);
@@ -33,21 +33,21 @@ namespace Tumbleweed.Helpers
 
             if (sourceDirection == sinkDirection)
             {
-                // Оба коннектора смотрят в одну сторону: общая вертикаль за дальним из них
+                // Both connectors face the same way: a shared vertical beyond the farther one
                 double x = sourceDirection > 0 ? Math.Max(startOut.X, endOut.X) : Math.Min(startOut.X, endOut.X);
                 points.Add(new Point(x, start.Y));
                 points.Add(new Point(x, end.Y));
             }
             else if ((endOut.X - startOut.X) * sourceDirection >= 0)
             {
-                // Приёмник впереди источника: вертикаль посередине
+                // Sink ahead of the source: a vertical in the middle
                 double x = (start.X + end.X) / 2;
                 points.Add(new Point(x, start.Y));
                 points.Add(new Point(x, end.Y));
             }
             else
             {
-                // Приёмник позади источника: обход под обоими элементами
+                // Sink behind the source: go around below both elements
                 double y = Math.Max(source.DiagramItemTop + source.DiagramItemSize.Height,
                     sink.DiagramItemTop + sink.DiagramItemSize.Height) + Margin;
                 points.Add(startOut);
@@ -69,7 +69,7 @@ namespace Tumbleweed.Helpers
         }
 
         /// <summary>
-        /// Линия к точке, как к коннектору нулевого элемента с заданной ориентацией.
+        /// Line to a point, as to the connector of a zero-size element with the given orientation.
         /// </summary>
         public static List<Point> GetConnectionLine(ConnectorInfo source, Point sinkPoint, ConnectorViewModel.ConnectorOrientation preferredOrientation)
         {

@@ -3,7 +3,7 @@ using System;
 namespace Tumbleweed.Helpers
 {
     /// <summary>
-    /// Один блок библиотеки: ключ рисунка, название, раздел справки, тип элемента и размер.
+    /// One library block: drawing key, name, help topic, element type and size.
     /// </summary>
     public class ToolBoxData
     {

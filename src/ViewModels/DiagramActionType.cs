@@ -1,7 +1,7 @@
 namespace Tumbleweed.ViewModels
 {
     /// <summary>
-    /// Вид шага отмены: добавление, удаление или изменение свойств элементов.
+    /// Kind of undo step: adding, deleting, or changing element properties.
     /// </summary>
     internal enum DiagramActionType
     {

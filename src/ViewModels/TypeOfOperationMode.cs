@@ -1,7 +1,7 @@
 namespace Tumbleweed.ViewModels
 {
     /// <summary>
-    /// Режим работы редактора: правка схемы, показ живых значений устройства или симуляция.
+    /// Editor operation mode: diagram editing, showing live device values, or simulation.
     /// </summary>
     public enum TypeOfOperationMode
     {
