@@ -93,8 +93,8 @@ namespace Tumbleweed.Helpers
             // its internal sink, followed along chains of internal signals as the compiler rewires them.
             while (source.ParentElement.Attributes is InternalSourceSignal input)
             {
-                DiagramEntityViewModel sink = input.AssociatedOutput.DiagramEntity;
-                source = probe.Diagram.Device.Connections.First(connection => connection.IsConnectedToInput((DiagramFunctionalElementViewModel)sink)).SourceConnector;
+                var sink = (DiagramFunctionalElementViewModel)input.AssociatedOutput.DiagramEntity;
+                source = sink.Diagram.GetInputConnectionsOfItem(sink).First().SourceConnector;
             }
             int offset = bytecode.GetFunctionalElementOffset(((FunctionalElement)source.ParentElement.Attributes).IndexForBytecode);
             return source.ParentElement.GetOutputValue(bytecode, offset, source.Index);
