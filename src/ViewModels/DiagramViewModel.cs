@@ -823,12 +823,12 @@ namespace Tumbleweed.ViewModels
         }
 
         /// <summary>
-        /// Looks in the paste preview list, not in Items. Until Paste runs, the ids there are the
-        /// clipboard's ids.
+        /// Looks in the paste preview lists of elements and connections, not in Items. Until Paste
+        /// runs, the ids there are the clipboard's ids.
         /// </summary>
         public DiagramItemViewModelBase GetItemFromPasteList(Guid itemId)
         {
-            return pasteListElementsVM.FirstOrDefault(item => item.Id == itemId);
+            return pasteListElementsVM.Concat<DiagramItemViewModelBase>(pasteListElementsConVM).FirstOrDefault(item => item.Id == itemId);
         }
 
         public IEnumerable<DiagramConnectionViewModel> GetInputConnectionsOfItem(DiagramFunctionalElementViewModel item)
@@ -1489,6 +1489,12 @@ namespace Tumbleweed.ViewModels
                 newIdReferences.Add(elementVM.Id, temp);
                 elementVM.Id = temp;
 
+                // Probes are added after the connections, below.
+                if (elementVM is DiagramProbeViewModel)
+                {
+                    continue;
+                }
+
                 if (!ExecuteAddItemCommandWithResult(elementVM))
                 {
                     break;
@@ -1520,7 +1526,9 @@ namespace Tumbleweed.ViewModels
                 Guid sourceId = DiagramConnectionViewModel.GetSourceId(connectionXElement);
                 Guid sinkId = DiagramConnectionViewModel.GetSinkId(connectionXElement);
 
-                connectionVM.Id = Guid.NewGuid();
+                Guid newConnectionId = Guid.NewGuid();
+                newIdReferences.Add(connectionVM.Id, newConnectionId);
+                connectionVM.Id = newConnectionId;
 
                 // A connection is pasted only if both of its ends were among the pasted elements.
                 // Connections to elements outside the clipboard content are dropped.
@@ -1539,6 +1547,24 @@ namespace Tumbleweed.ViewModels
                         connectionVM.Update();
                         listItemForFixAdd.Add(connectionVM);
                     }
+                }
+            }
+
+            // A probe is pasted only onto its pasted connection, on a free channel of its own.
+            // Otherwise it leaves the channel it took in the preview.
+            foreach (var probeVM in pasteListElementsVM.OfType<DiagramProbeViewModel>())
+            {
+                if (probeVM.Connection != null && newIdReferences.TryGetValue(probeVM.Connection.Id, out Guid connectionId) &&
+                    GetItem(connectionId) is DiagramConnectionViewModel connectionVM)
+                {
+                    probeVM.IsSelected = true;
+                    probeVM.Attach(connectionVM);
+                    AddItemCommand.Execute(probeVM);
+                    listItemForFixAdd.Add(probeVM);
+                }
+                else
+                {
+                    probeVM.Detach();
                 }
             }
 
@@ -1621,7 +1647,7 @@ namespace Tumbleweed.ViewModels
 
                     foreach (XElement xel in xElementRoot.Elements())
                     {
-                        if (xel.Name != "Connection")
+                        if (xel.Name != "Connection" && xel.Name != "OscillographProbe")
                         {
                             Log.Logger.Debug($"ExecutePasteFromClipboardCommand(): " +
                                              $"Element={xel.Name}, ID={xel.Attribute(IdAttributeName).Value}");
@@ -1652,6 +1678,12 @@ namespace Tumbleweed.ViewModels
                                 pasteListElementsConVM.Add(item);
                             }
                         }
+                    }
+
+                    // Probes come last, so a probe finds its connection among the pasted ones.
+                    foreach (XElement xel in xElementRoot.Elements("OscillographProbe"))
+                    {
+                        pasteListElementsVM.Add((DiagramEntityViewModel)DiagramItemViewModelBase.Create(xel, this));
                     }
 
                     // Calculates the number of free columns left/right and rows up/bottom
