@@ -1209,16 +1209,16 @@ namespace Tumbleweed.ViewModels
                     Device.InitializeLinksBetweenInternalSignals();
                     Device.CheckAllSignals();
                     Device.InitializeVariableValues();
-                    MarkIntersectionsOfConnections();
                     isItemChanged = false;
                 }
+                // The moved or restored elements' connections are routed anew: their crossings are
+                // marked again.
+                MarkIntersectionsOfConnections();
             }
 
             if (isItemChanged)
             {
                 FixAction(dragAction);
-                // The moved elements' connections are routed anew: their crossings are marked again.
-                MarkIntersectionsOfConnections();
                 HasUnsavedChanges = true;
             }
 
