@@ -119,12 +119,12 @@ namespace Tumbleweed.FunctionalElements
 
         public override void CopyTo(FunctionalElement obj)
         {
-            // The copy receives the same list instance, not a new one, so both objects share their
-            // linked inputs.
+            // The copy receives a list of its own with the same linked inputs, so a link made or
+            // removed on one object leaves the other's list as it was.
             base.CopyTo(obj);
             ((InternalSinkSignal)obj).NumberOfInternalOutput = numberOfInternalOutput;
             ((InternalSinkSignal)obj).NumberOfDiagram = numberOfDiagram;
-            ((InternalSinkSignal)obj).AssociatedInputs = AssociatedInputs;
+            ((InternalSinkSignal)obj).AssociatedInputs = new List<InternalSourceSignal>(AssociatedInputs);
         }
 
         public override XElement ToXElement(XElement xelement)

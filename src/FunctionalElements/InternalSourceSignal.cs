@@ -74,7 +74,7 @@ namespace Tumbleweed.FunctionalElements
             // Copies only the reference, without adding the copy to the output's AssociatedInputs
             // list.
             base.CopyTo(obj);
-            ((InternalSourceSignal)obj).associatedOutput = associatedOutput;
+            ((InternalSourceSignal)obj).AssociatedOutput = associatedOutput;
         }
 
         public override XElement ToXElement(XElement xelement)

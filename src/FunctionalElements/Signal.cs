@@ -51,9 +51,10 @@ namespace Tumbleweed.FunctionalElements
             if (ElementIndex == -1)
             {
                 // When unlinked, the block writes back whatever ShortName and SignalID it was
-                // loaded with, so data from the file survives a save.
-                xelement.SetAttributeValue(ShortNameXMLAttributeName, this.xelement.Attribute(ShortNameXMLAttributeName).Value);
-                xelement.SetAttributeValue(SignalIDXMLAttributeName, this.xelement.Attribute(SignalIDXMLAttributeName).Value);
+                // loaded with, so data from the file survives a save; an attribute the file lacked
+                // is written as the empty name or ID -1.
+                xelement.SetAttributeValue(ShortNameXMLAttributeName, (string?)this.xelement.Attribute(ShortNameXMLAttributeName) ?? "");
+                xelement.SetAttributeValue(SignalIDXMLAttributeName, (string?)this.xelement.Attribute(SignalIDXMLAttributeName) ?? "-1");
             }
             else
             {

@@ -164,7 +164,7 @@ namespace Tumbleweed.FunctionalElements
         public override void CopyTo(FunctionalElement obj)
         {
             base.CopyTo(obj);
-            ((Variable)obj).References = this.References;
+            ((Variable)obj).References = new ObservableCollection<VariableValue>(this.References);
             ((Variable)obj).Value = Value;
             ((Variable)obj).InitialValue = InitialValue;
         }

@@ -27,7 +27,7 @@ namespace Tumbleweed.Helpers
         {
             bool ret = false;
 
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full");
+            using RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full");
 
             if (key != null && 
                 int.TryParse(key.GetValue("Release").ToString(), out int intResult) &&

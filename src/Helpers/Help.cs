@@ -110,9 +110,9 @@ namespace Tumbleweed.Helpers
                 filename = GetFilename(sender);
                 if (string.IsNullOrEmpty(filename))
                 {
-                    // Not found here, so ask the visual parent; a null parent at the root ends the
-                    // search.
-                    filename = FindFilename(VisualTreeHelper.GetParent(sender));
+                    // Not found here, so ask the visual parent (the logical one for a content
+                    // element such as a Hyperlink); a null parent at the root ends the search.
+                    filename = FindFilename(sender is Visual ? VisualTreeHelper.GetParent(sender) : LogicalTreeHelper.GetParent(sender));
                 }
             }
 
