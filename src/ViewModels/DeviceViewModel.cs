@@ -597,10 +597,10 @@ namespace Tumbleweed.ViewModels
                 fullNamePostfix = "Аналоговый выход";
             }
 
-            // Only sinks of the same kind (binary or analog) across all diagrams are counted, and
-            // that count is compared with the combined output limit.
+            // The outputs of both kinds across all diagrams are compared with the combined output
+            // limit; the sinks of the same kind (binary or analog) choose the index.
             var count = sinkSignals.Count();
-            if (count < MaxNumberOfOutputSignals)
+            if (GetCountOfOutputSignals() < MaxNumberOfOutputSignals)
             {
                 var attributes = (SinkSignal)signal.Attributes;
                 if (count > 0 && count < MaxNumberOfOutputSignals)

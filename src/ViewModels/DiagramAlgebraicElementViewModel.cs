@@ -61,7 +61,7 @@ namespace Tumbleweed.ViewModels
             float[] arguments = new float[count];
             for (int i = 0; i < count; i++)
             {
-                arguments[i] = float.Parse(GetInputValue(bytecode, ref offset), Thread.CurrentThread.CurrentUICulture);
+                arguments[i] = float.Parse(GetInputValue(bytecode, ref offset));
             }
 
             return arguments;

@@ -82,10 +82,10 @@ namespace Tumbleweed.ViewModels
             offset++;
 
             // Initialize parameters
-            float inputValue1 = float.Parse(this.GetInputValue(bytecode, ref offset), Thread.CurrentThread.CurrentUICulture);
+            float inputValue1 = float.Parse(this.GetInputValue(bytecode, ref offset));
             // The first input read becomes the left operand; reading them in the other order would
             // invert the comparison.
-            float inputValue2 = float.Parse(this.GetInputValue(bytecode, ref offset), Thread.CurrentThread.CurrentUICulture);
+            float inputValue2 = float.Parse(this.GetInputValue(bytecode, ref offset));
 
             // Execute specific operation
             bool result = this.DoOperation(inputValue1, inputValue2);

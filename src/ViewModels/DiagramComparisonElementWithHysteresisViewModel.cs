@@ -60,9 +60,9 @@ namespace Tumbleweed.ViewModels
             // Skips the one-byte datatype tag, so the three inputs are read in bytecode order: x,
             // y, hysteresis.
             ++offset;   // datatype, let's assume that it is always should be Real
-            float x = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
-            float y = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
-            float absHystValue = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
+            float x = float.Parse(GetInputValue(bytecode, ref offset));
+            float y = float.Parse(GetInputValue(bytecode, ref offset));
+            float absHystValue = float.Parse(GetInputValue(bytecode, ref offset));
 
             // Execute writes the result right after the last input, so the offset it returns
             // points past the output.

@@ -45,6 +45,8 @@ namespace Tumbleweed.ViewModels
             {
                 if (sourceConnector != value)
                 {
+                    // The element of a replaced connector no longer reroutes this connection.
+                    if (sourceConnector != null) sourceConnector.ParentElement.PropertyChanged -= ParentItem_PropertyChanged;
                     sourceConnector = value;
                     // The value must be non-null because its ParentElement is read at once.
                     // Subscribing lets the route be recomputed when that element moves or changes
@@ -62,6 +64,7 @@ namespace Tumbleweed.ViewModels
             {
                 if (sinkConnector != value)
                 {
+                    if (sinkConnector != null) sinkConnector.ParentElement.PropertyChanged -= ParentItem_PropertyChanged;
                     sinkConnector = value;
                     sinkConnector.ParentElement.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(ParentItem_PropertyChanged);
                     NotifyPropertyChanged("SinkConnector");
@@ -354,6 +357,9 @@ namespace Tumbleweed.ViewModels
                     first = false;
                 }
 
+                // The marks of the crossings are gathered first and drawn in their order along the
+                // segment, whatever the order of the crossed connections.
+                var crossings = new List<(double Distance, List<PathSegment> Segments)>();
                 foreach (DiagramConnectionViewModel item in Diagram.Connections)
                 {
                     if (item != this)
@@ -374,6 +380,8 @@ namespace Tumbleweed.ViewModels
                                         // crossing and point1 the side where it leaves, both on
                                         // the horizontal line.
                                         Point point0 = (Point)point00, point1 = (Point)point00;
+                                        var hop = new List<PathSegment>();
+                                        crossings.Add((Math.Abs(point0.X - currentConnSegmentEnumarator.Current.StartPoint.X), hop));
 
                                         // When the two connections share any connector, a dot is
                                         // drawn instead of a hop.
@@ -397,15 +405,15 @@ namespace Tumbleweed.ViewModels
                                                 sweep = SweepDirection.Clockwise;
                                             }
 
-                                            figure.Segments.Add(new LineSegment(point0, true));
+                                            hop.Add(new LineSegment(point0, true));
 
                                             // draw an intersection dot with two arcs
-                                            figure.Segments.Add(new ArcSegment(point1, new Size(intersectionDotSize, intersectionDotSize), 180, true, sweep, true));
+                                            hop.Add(new ArcSegment(point1, new Size(intersectionDotSize, intersectionDotSize), 180, true, sweep, true));
 
                                             // Two 180° arcs go out to point1 and back to point0,
                                             // closing a circle of radius intersectionDotSize; the
                                             // line then continues from point0.
-                                            figure.Segments.Add(new ArcSegment(point0, new Size(intersectionDotSize, intersectionDotSize), 180, true, sweep, true));
+                                            hop.Add(new ArcSegment(point0, new Size(intersectionDotSize, intersectionDotSize), 180, true, sweep, true));
 
                                         }
                                         else
@@ -425,17 +433,22 @@ namespace Tumbleweed.ViewModels
                                                 sweep = SweepDirection.Clockwise;
                                             }
 
-                                            figure.Segments.Add(new LineSegment(point0, true));
+                                            hop.Add(new LineSegment(point0, true));
                                             // One half-circle of radius skewArcSize hops over the
                                             // crossing. At x = 50 on a rightward segment, it spans
                                             // x = 47 to x = 53.
-                                            figure.Segments.Add(new ArcSegment(point1, new Size(skewArcSize, skewArcSize), 180, false, sweep, true));
+                                            hop.Add(new ArcSegment(point1, new Size(skewArcSize, skewArcSize), 180, false, sweep, true));
                                         }
                                     }
                                 }
                             }
                         }
                     }
+                }
+
+                foreach (var crossing in crossings.OrderBy(crossing => crossing.Distance))
+                {
+                    crossing.Segments.ForEach(figure.Segments.Add);
                 }
 
                 // Each segment ends at its own end point, so the full route is drawn even when

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 using Tumbleweed.Helpers;
@@ -130,10 +131,9 @@ namespace Tumbleweed.ViewModels
             XAttribute leftAttr = xelement.Attribute(LeftAttributeName);
             if (leftAttr != null)
             {
-                // Parsed with the current culture, matching Left.ToString() on save; a file saved
-                // under a culture with a different decimal separator may fail to parse or parse to
-                // a different value.
-                if (Double.TryParse(leftAttr.Value, out double parsed_left))
+                // Saved with Left.ToString() in the current culture; either decimal separator is
+                // read as the current culture's, so a file saved under another culture loads too.
+                if (Double.TryParse(Utils.ReplaceNumberDecimalSeparator(leftAttr.Value, CultureInfo.CurrentCulture), out double parsed_left))
                 {
                     Left = parsed_left;
                 }
@@ -143,7 +143,7 @@ namespace Tumbleweed.ViewModels
             XAttribute topAttr = xelement.Attribute(TopAttributeName);
             if (topAttr != null)
             {
-                if (Double.TryParse(topAttr.Value, out double parsed_top))
+                if (Double.TryParse(Utils.ReplaceNumberDecimalSeparator(topAttr.Value, CultureInfo.CurrentCulture), out double parsed_top))
                 {
                     Top = parsed_top;
                 }

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
+using Tumbleweed.Helpers;
 
 namespace Tumbleweed.ViewModels
 {
@@ -29,14 +31,14 @@ namespace Tumbleweed.ViewModels
 
             var attribute = xelement.Attribute(WidthAttributeName);
             double val;
-            // A missing or unparsable attribute leaves the current size unchanged. Writing and
-            // reading both use the current culture's number format.
-            if (attribute != null && Double.TryParse(attribute.Value, out val))
+            // A missing or unparsable attribute leaves the current size unchanged. Sizes are written
+            // in the current culture's format and read with either decimal separator.
+            if (attribute != null && Double.TryParse(Utils.ReplaceNumberDecimalSeparator(attribute.Value, CultureInfo.CurrentCulture), out val))
             {
                 Width = val;
             }
             attribute = xelement.Attribute(HeightAttributeName);
-            if (attribute != null && Double.TryParse(attribute.Value, out val))
+            if (attribute != null && Double.TryParse(Utils.ReplaceNumberDecimalSeparator(attribute.Value, CultureInfo.CurrentCulture), out val))
             {
                 Height = val;
             }

@@ -25,7 +25,8 @@ namespace Tumbleweed.ViewModels
             if (associatedOutput != null)
             {
                 var vm = (DiagramInternalSinkSignalViewModel)associatedOutput.DiagramEntity;
-                return vm.GetConnectorDataType(type, index);
+                // The source's output carries the type of the sink's input.
+                return vm.GetConnectorDataType(ConnectorViewModel.ConnectorType.Input, index);
             }
             return FunctionalElement.DataType.Unknown;
         }

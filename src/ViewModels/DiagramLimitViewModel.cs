@@ -108,11 +108,10 @@ namespace Tumbleweed.ViewModels
             offset++;
 
             // Get parameters in Real
-            float x = float.Parse(this.GetInputValue(bytecode, ref offset), Thread.CurrentThread.CurrentUICulture);
-            // Parsing uses the current UI culture, so the decimal separator must match how the
-            // input text was written.
-            float max = float.Parse(this.GetInputValue(bytecode, ref offset), Thread.CurrentThread.CurrentUICulture);
-            float min = float.Parse(this.GetInputValue(bytecode, ref offset), Thread.CurrentThread.CurrentUICulture);
+            float x = float.Parse(this.GetInputValue(bytecode, ref offset));
+            // Parsing uses the current culture, the one GetOutputValue writes the input text with.
+            float max = float.Parse(this.GetInputValue(bytecode, ref offset));
+            float min = float.Parse(this.GetInputValue(bytecode, ref offset));
 
             // Apply limit
             bool limited = false;

@@ -218,7 +218,7 @@ namespace Tumbleweed.ViewModels
                 inputs--;
 
                 // Get value
-                float inputValue = float.Parse(this.GetInputValue(bytecode, ref offset), Thread.CurrentThread.CurrentUICulture);
+                float inputValue = float.Parse(this.GetInputValue(bytecode, ref offset));
 
                 // Store new max
                 if (inputValue > max)

@@ -129,14 +129,14 @@ namespace Tumbleweed.ViewModels
         public override int Execute(Bytecode bytecode, int offset, int cycleDurationMs)
         {
             ++offset;   // datatype, let's assume that it is always should be Real
-            float x = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
-            float coefP = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
-            float coefI = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
-            float coefD = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
+            float x = float.Parse(GetInputValue(bytecode, ref offset));
+            float coefP = float.Parse(GetInputValue(bytecode, ref offset));
+            float coefI = float.Parse(GetInputValue(bytecode, ref offset));
+            float coefD = float.Parse(GetInputValue(bytecode, ref offset));
             UInt32 controlCycleMs = (UInt32)(Int32)MsToSecondsConverter.Instance.ConvertBack(GetInputValue(bytecode, ref offset), null, null, System.Threading.Thread.CurrentThread.CurrentUICulture);
-            float setpoint = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
-            float yMin = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
-            float yMax = float.Parse(GetInputValue(bytecode, ref offset), System.Threading.Thread.CurrentThread.CurrentUICulture);
+            float setpoint = float.Parse(GetInputValue(bytecode, ref offset));
+            float yMin = float.Parse(GetInputValue(bytecode, ref offset));
+            float yMax = float.Parse(GetInputValue(bytecode, ref offset));
 
             // Incremental (velocity-form) coefficients. The control cycle is in milliseconds here,
             // so the coefficients' time scale depends on that unit.
@@ -169,12 +169,11 @@ namespace Tumbleweed.ViewModels
                 else u = yMax;
 
                 SimulationTime = 0;
+                xPreLast = xLast; // измерено 2 такта назад
+                xLast = x;        // измерено  1 такт  назад
             }
             else
                 SimulationTime += (uint)cycleDurationMs;
-
-            xPreLast = xLast; // измерено 2 такта назад
-            xLast = x;        // измерено  1 такт  назад
 
             // Marks the output as set, then stores u, x and the previous x so the next cycle has
             // both past samples.

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -56,8 +57,8 @@ namespace Tumbleweed.ViewModels
 
             xelement.SetAttributeValue(ConnectionIdAttributeName, connectionId.ToString());
             xelement.SetAttributeValue(ChannelIndexAttributeName, channelIndex.ToString());
-            // Written with the current culture and read back with Double.TryParse, so files move
-            // between cultures only if the decimal separator matches.
+            // Written with the current culture and read back with either decimal separator, so files
+            // move between cultures.
             xelement.SetAttributeValue(PositionAttributeName, (Position).ToString());
             
             return base.ToXElement(xelement);
@@ -89,7 +90,7 @@ namespace Tumbleweed.ViewModels
             {
                 Double position;
                 // Position keeps its previous value if the attribute does not parse.
-                if (Double.TryParse(attrPosition.Value, out position))
+                if (Double.TryParse(Utils.ReplaceNumberDecimalSeparator(attrPosition.Value, CultureInfo.CurrentCulture), out position))
                     Position = position;
             }
         }
@@ -115,6 +116,7 @@ namespace Tumbleweed.ViewModels
         public void Detach()
         {
             Instrument.Detach(this);
+            Connection = null;
         }
 
         // Every kind of probe shares the attributes of ProbeAttributesViewModel.

@@ -35,7 +35,7 @@ namespace Tumbleweed.ViewModels
             int variableIndex = (int)bytecode.ToUInt16(ref offset);
 
             bytecode.SetVariableValue(variableIndex, 
-                float.Parse(stringInputValue, System.Threading.Thread.CurrentThread.CurrentUICulture));
+                float.Parse(stringInputValue));
 
             return offset;
         }

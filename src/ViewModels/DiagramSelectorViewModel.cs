@@ -52,8 +52,8 @@ namespace Tumbleweed.ViewModels
         {
             offset++;   // SWC
 
-            float first = float.Parse(GetInputValue(bytecode, ref offset), Thread.CurrentThread.CurrentUICulture);
-            float second = float.Parse(GetInputValue(bytecode, ref offset), Thread.CurrentThread.CurrentUICulture);
+            float first = float.Parse(GetInputValue(bytecode, ref offset));
+            float second = float.Parse(GetInputValue(bytecode, ref offset));
             bool condition = bool.Parse(GetInputValue(bytecode, ref offset));
 
             bytecode.FromByte(1, ref offset);   // Float

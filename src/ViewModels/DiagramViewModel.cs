@@ -1374,7 +1374,9 @@ namespace Tumbleweed.ViewModels
         /// </summary>
         private void FixAction(DiagramActionUnit action)
         {
-            if (actions.Count == actionsCountMax)
+            // A full history with nothing undone drops its oldest step; otherwise the undone steps
+            // are dropped first.
+            if (actions.Count == actionsCountMax && actionsPtr == actionsCountMax)
             {
                 actions.Remove(actions.First());
             }
@@ -1868,8 +1870,8 @@ namespace Tumbleweed.ViewModels
                                         "Невозможно расположить элементы друг над другом." +
                                         "\nВыберите другое место на рабочем поле.", "Предупреждение",
                                         MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                                    return false;
                                 }
+                                return false;
                             }
                         }
                     }
@@ -1896,7 +1898,7 @@ namespace Tumbleweed.ViewModels
             var xElementRoot = new XElement("Root", this.SelectedItems.Select(item => item.ToXElement()));
 
             Clipboard.Clear();
-            Clipboard.SetData(DataFormats.Xaml, xElementRoot);
+            Clipboard.SetData(DataFormats.Xaml, xElementRoot.ToString());
         }
 
         /// <summary>

@@ -364,6 +364,7 @@ namespace Tumbleweed.ViewModels
         {
             // Runs the diagrams locally, without the device or the mutex, and records one
             // oscillogram sample per cycle.
+            TypeOfOperationMode prevOperationMode = Device.OperationMode;
             try
             {
                 var offset = 0;
@@ -387,8 +388,7 @@ namespace Tumbleweed.ViewModels
                     throw new AlgorithmEditor.CompilerError(ex.Message);
                 }
 
-                TypeOfOperationMode prevOperationMode = Device.OperationMode;
-                // The previous mode is restored only when the run completes.
+                // The previous mode is restored when the run completes or fails.
                 Device.OperationMode = TypeOfOperationMode.Simulation;
 
                 Log.Logger.Debug($"ProjectViewModel.ExecuteBytecode(): OperationMode={Device.OperationMode}");
@@ -464,6 +464,7 @@ namespace Tumbleweed.ViewModels
             catch (Exception ex)
             {
                 Log.Logger.Error(ex.ToString());
+                Device.OperationMode = prevOperationMode;
                 throw ex;
             }
         }

@@ -1,4 +1,5 @@
 using System.Xml.Linq;
+using System.Globalization;
 using System.Collections.Generic;
 
 using System.Windows.Media;
@@ -159,11 +160,11 @@ namespace Tumbleweed.ViewModels
             XAttribute xFontSize = xelement.Attribute(FontSizeAttributeName);
             if (xFontSize != null)
             {
-                // Parsed as an int, but saved with double.ToString, so a fractional size such as
-                // 10.5 fails to parse and keeps the current size.
-                if (int.TryParse(xFontSize.Value, out int fontSizeIndex))
+                // Saved with double.ToString, so a fractional size such as 10.5 is read back with
+                // either decimal separator.
+                if (double.TryParse(Utils.ReplaceNumberDecimalSeparator(xFontSize.Value, CultureInfo.CurrentCulture), out double parsedFontSize))
                 {
-                    FontSize = fontSizeIndex;
+                    FontSize = parsedFontSize;
                 }
             }
 
