@@ -53,6 +53,11 @@ namespace Tumbleweed.Controls
                 {
                     Cursor = Cursors.SizeNS;
                 }
+                else if (!IsMouseCaptured)
+                {
+                    // Away from a segment the next press moves nothing.
+                    Cursor = Cursors.Arrow;
+                }
 
                 if (e.LeftButton == MouseButtonState.Pressed && IsMouseCaptured && Cursor == Cursors.SizeWE)
                 {

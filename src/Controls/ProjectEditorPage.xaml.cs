@@ -507,14 +507,14 @@ namespace Tumbleweed.Controls
             PropertyEditor.IsEnabled = false;
 
 
-            // When signals are invalid the controls are re-enabled here, yet the check below still
-            // runs and disables nothing further; the worker re-enables them again when it ends.
+            // When signals are invalid the controls are re-enabled here and no check runs.
             if (ProjectVM.Device.HasInvalidSignals == true)
             {
                 ProgressText.Visibility = Visibility.Hidden;
                 applicationToolbar.ProgrammingButtons.IsEnabled = true;
                 DeviceEditor.IsEnabled = true;
                 PropertyEditor.IsEnabled = true;
+                return;
             };
 
             ShowMessageWindow.Execute("Схема проверяется.", this);

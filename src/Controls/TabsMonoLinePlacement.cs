@@ -185,7 +185,8 @@ namespace Tumbleweed.Controls
         {
             if (placement.privateParentTabControl == null || placement.privateTabPanel == null || placement.selectedTabItem == null)
             {
-                throw new NullReferenceException();
+                // Nothing to scroll to yet: no tab selected or its container not generated.
+                return;
             }
 
             _ = placement.privateParentTabControl.TabStripPlacement;
@@ -492,7 +493,7 @@ namespace Tumbleweed.Controls
         private static void OnScrollToHomeCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             TabsMonoLinePlacement placement = (TabsMonoLinePlacement)sender;
-            e.CanExecute = placement.privateTabPanel == null ||
+            e.CanExecute = placement.privateTabPanel != null &&
                 !(placement.privateOffsetTabPanelArrange.X == 0 && placement.privateOffsetTabPanelArrange.Y == 0);
         }
 
@@ -532,9 +533,9 @@ namespace Tumbleweed.Controls
         private static void OnScrollToEndCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             TabsMonoLinePlacement placement = (TabsMonoLinePlacement)sender;
-            e.CanExecute = placement.privateTabPanel == null ||
-                placement.privateOffsetTabPanelArrange.X > placement.privateTabPanelArrangeSize.Width - placement.privateTabPanelMeasureSize.Width||
-                placement.privateOffsetTabPanelArrange.Y > placement.privateTabPanelArrangeSize.Height - placement.privateTabPanelMeasureSize.Height;
+            e.CanExecute = placement.privateTabPanel != null &&
+                (placement.privateOffsetTabPanelArrange.X > placement.privateTabPanelArrangeSize.Width - placement.privateTabPanelMeasureSize.Width||
+                placement.privateOffsetTabPanelArrange.Y > placement.privateTabPanelArrangeSize.Height - placement.privateTabPanelMeasureSize.Height);
         }
 
         #endregion

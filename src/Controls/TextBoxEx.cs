@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Windows.Controls;
 
@@ -60,7 +61,14 @@ namespace Tumbleweed.Controls
                 s = DefaultText;
             }
 
-            Text = s;
+            // Only a changed text is put back; the caret stays where the user typed, less the
+            // characters dropped, or goes to the end of the default text.
+            if (Text != s)
+            {
+                int caretIndex = Math.Max(0, CaretIndex - (Text.Length - s.Length));
+                Text = s;
+                CaretIndex = Math.Min(caretIndex, s.Length);
+            }
 
             args.Handled = true;
         }

@@ -19,10 +19,9 @@ namespace Tumbleweed.Converters {
 
         public Object Convert(Object[] values, Type targetType, Object parameter, CultureInfo culture) {
             Visibility visibility = Visibility.Collapsed;
-            // Both values are unboxed as int. Before bindings resolve, WPF passes
-            // DependencyProperty.UnsetValue, and the cast throws.
-            int diagramNumber = (int)values[0];
-            if ((int)values[1] == diagramNumber) {
+            // Both values must be ints. Before bindings resolve, WPF passes
+            // DependencyProperty.UnsetValue, which leaves the result collapsed.
+            if (values[0] is int diagramNumber && values[1] is int number && number == diagramNumber) {
                 visibility = Visibility.Visible;
             }
 

@@ -30,8 +30,7 @@ namespace Tumbleweed.Converters {
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {
-            // This returns the exception object rather than throwing it.
-            return new NotImplementedException();
+            throw new NotImplementedException();
         }
     }
 }

@@ -26,8 +26,8 @@ namespace Tumbleweed.Dialogs
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Divides by 100, so percent text becomes a scale, e.g. "150" becomes 1.5.
-            return double.Parse((string)FloatingPointNumberStringConverter.Instance.Convert(value, null, null, culture), culture.NumberFormat) / 100;
+            // The text is read back as the number shown, e.g. "1,5" or "1.5" becomes 1.5.
+            return double.Parse((string)FloatingPointNumberStringConverter.Instance.Convert(value, null, null, culture), culture.NumberFormat);
         }
     }
 }

@@ -15,8 +15,8 @@ namespace Tumbleweed.Dialogs
         }
 
         /// <summary>
-        /// Static and kept between calls, so closing by the window frame returns the previous
-        /// call's choice.
+        /// Set back to ContinueEditing on each call, so closing by the window frame continues
+        /// editing.
         /// </summary>
         public static Result result = Result.ContinueEditing;
 
@@ -26,6 +26,7 @@ namespace Tumbleweed.Dialogs
         public static Result ShowMessage(string message)
         {
             var dlg = new MessageExitDialog(message);
+            result = Result.ContinueEditing;
             dlg.ShowDialog();
             return result;
         }

@@ -22,8 +22,9 @@ namespace Tumbleweed.Dialogs {
         }
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Parses percent text back to a scale through DoubleToString, e.g. "80" becomes 0.8.
-            return DoubleToString.Instance.ConvertBack(value, targetType, parameter, culture);
+            // Parses percent text through DoubleToString and divides it back to a scale, e.g. "80"
+            // becomes 0.8.
+            return (double)DoubleToString.Instance.ConvertBack(value, targetType, parameter, culture) / 100;
         }
     }
 }

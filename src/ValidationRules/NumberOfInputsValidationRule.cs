@@ -14,7 +14,7 @@ namespace Tumbleweed.ValidationRules
         {
             ValidationResult result = new ValidationResult(
                                           false,
-                                          "Число должно быть в диапазоне от 2 до 10");
+                                          "Число должно быть в диапазоне от 2 до 9");
 
             int numberOfInputs;
             // Works on value.ToString(), so numeric values as well as strings can be checked.
