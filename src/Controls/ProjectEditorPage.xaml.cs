@@ -242,50 +242,59 @@ namespace Tumbleweed.Controls
             export.Title = "Экспортировать в ...";
             if (export.ShowDialog() == true)
             {
-                // FilterIndex is 1-based and follows the order of the Filter string: 1 is XML, 2
-                // is XPS.
-                if (export.FilterIndex == 1)  // Export to XML
+                // A file that can't be written, such as one open in another program, is reported
+                // and the page goes on.
+                try
                 {
-                    ProjectVM.Device.ToXElement().Save(export.FileName);
-                }
-                else if (export.FilterIndex == 2) // Export to XPS
-                {
-                    string destinationFolder = Path.GetDirectoryName(export.FileName);
-                    using (Package package = Package.Open(export.FileName, FileMode.Create))
+                    // FilterIndex is 1-based and follows the order of the Filter string: 1 is XML, 2
+                    // is XPS.
+                    if (export.FilterIndex == 1)  // Export to XML
                     {
-                        XpsDocument doc = new XpsDocument(package);
-                        VisualsToXpsDocument xpsColl = (VisualsToXpsDocument)XpsDocument.CreateXpsDocumentWriter(doc).CreateVisualsCollator();
-
-                        // Each non-empty diagram is written by making its tab current, because
-                        // only the selected tab has a live editor canvas; the original selection
-                        // is restored afterwards.
-                        int selectedIndex = DeviceEditor.SelectedIndex;
-                        for (int i = 0; i < DeviceEditor.Items.Count; i++)
-                        {
-                            if ((DeviceEditor.Items[i] as DiagramViewModel).Items.Count > 0)
-                            {
-                                DeviceEditor.SelectedIndex = i;
-                                // Вызов UpdateLayout() и Invalidate() обусловлен необходимостью отрисовки нового контента DiagramEditor, иначе земля и рамка найдены
-                                // не будут. Хотя без них работало without problems. Так что это подстраховка.
-                                DeviceEditor.UpdateLayout();
-                                DeviceEditor.InvalidateVisual();
-                                // The short sleep follows the forced layout pass so the newly
-                                // selected editor is rendered before its canvas is written.
-                                Thread.Sleep(1);    // Чтобы дать выполнится Invalidate(). Иначе земля и рамка найдены не будут. Хотя без них работало without problems.
-
-                                // Each Write call adds one page to the XPS batch; EndBatchWrite
-                                // must run before the document is closed, and the package is
-                                // disposed last by the using block.
-                                xpsColl.Write(CurrentEditor.DiagramEditorZoomBox.EditorCanvas);
-                            }
-                        }
-
-                        DeviceEditor.SelectedIndex = selectedIndex;
-
-                        xpsColl.EndBatchWrite();
-
-                        doc.Close();
+                        ProjectVM.Device.ToXElement().Save(export.FileName);
                     }
+                    else if (export.FilterIndex == 2) // Export to XPS
+                    {
+                        string destinationFolder = Path.GetDirectoryName(export.FileName);
+                        using (Package package = Package.Open(export.FileName, FileMode.Create))
+                        {
+                            XpsDocument doc = new XpsDocument(package);
+                            VisualsToXpsDocument xpsColl = (VisualsToXpsDocument)XpsDocument.CreateXpsDocumentWriter(doc).CreateVisualsCollator();
+
+                            // Each non-empty diagram is written by making its tab current, because
+                            // only the selected tab has a live editor canvas; the original selection
+                            // is restored afterwards.
+                            int selectedIndex = DeviceEditor.SelectedIndex;
+                            for (int i = 0; i < DeviceEditor.Items.Count; i++)
+                            {
+                                if ((DeviceEditor.Items[i] as DiagramViewModel).Items.Count > 0)
+                                {
+                                    DeviceEditor.SelectedIndex = i;
+                                    // Вызов UpdateLayout() и Invalidate() обусловлен необходимостью отрисовки нового контента DiagramEditor, иначе земля и рамка найдены
+                                    // не будут. Хотя без них работало without problems. Так что это подстраховка.
+                                    DeviceEditor.UpdateLayout();
+                                    DeviceEditor.InvalidateVisual();
+                                    // The short sleep follows the forced layout pass so the newly
+                                    // selected editor is rendered before its canvas is written.
+                                    Thread.Sleep(1);    // Чтобы дать выполнится Invalidate(). Иначе земля и рамка найдены не будут. Хотя без них работало without problems.
+
+                                    // Each Write call adds one page to the XPS batch; EndBatchWrite
+                                    // must run before the document is closed, and the package is
+                                    // disposed last by the using block.
+                                    xpsColl.Write(CurrentEditor.DiagramEditorZoomBox.EditorCanvas);
+                                }
+                            }
+
+                            DeviceEditor.SelectedIndex = selectedIndex;
+
+                            xpsColl.EndBatchWrite();
+
+                            doc.Close();
+                        }
+                    }
+                }
+                catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+                {
+                    MessageBox.Show(ex.Message, "Ошибка экспорта", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
         }

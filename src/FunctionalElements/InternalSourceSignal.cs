@@ -14,7 +14,7 @@ namespace Tumbleweed.FunctionalElements
         public const string AttributeNameForInternalSinkSignalId = "InternalSinkSignalId";
         /// <summary>
         /// Holds the link Guid read from XML until the reference is resolved; Guid.Empty means
-        /// unlinked.
+        /// never linked. It is kept when the output is removed, so Undo links the input again.
         /// </summary>
         private Guid associatedOutputGuid = Guid.Empty;
         private InternalSinkSignal? associatedOutput;
@@ -36,7 +36,6 @@ namespace Tumbleweed.FunctionalElements
                     associatedOutput = value;
                     if (value == null)
                     {
-                        associatedOutputGuid = Guid.Empty;
                         DiagramEntity.IsInvalid = true;
                     }
                     else

@@ -243,6 +243,7 @@ namespace Tumbleweed.Helpers
             // repeats while any connection still ends at an internal sink, which handles chains of
             // internal signals.
             bool hasConnectionToInternalSignal = false;
+            int passes = 0;
             do
             {
                 var currentConnections = new List<DiagramConnectionViewModel>();
@@ -299,15 +300,22 @@ namespace Tumbleweed.Helpers
                 // building.
                 originalConnections = currentConnections;
 
+                // A chain resolves one internal link a pass, so more passes than internal outputs
+                // mean the internal signals feed themselves.
+                if (hasConnectionToInternalSignal && ++passes > deviceViewModel.InternalSinkSignals.Count())
+                {
+                    throw new DiagramViewModel.LoopFound(deviceViewModel.InternalSinkSignals.Cast<DiagramItemViewModelBase>().ToList());
+                }
             } while (hasConnectionToInternalSignal);
 
             // Internal signals are only checked for association. Every other element is validated
-            // and joins everyItem for sorting. InitializeForCompiler runs only for items that pass
-            // their checks.
+            // and joins everyItem for sorting. InitializeForCompiler runs for every item first, so
+            // no mark of an earlier compile is left on an item that fails its checks.
             foreach (DiagramFunctionalElementViewModel item in deviceViewModel.FunctionalElements)
             {
                 try
                 {
+                    ((FunctionalElement)item.Attributes).InitializeForCompiler();
                     // We don't want to add internal signals to the orderedItems 
                     // because they are not really blocks
 
@@ -335,8 +343,6 @@ namespace Tumbleweed.Helpers
                             CheckElementConnections(originalConnections, item);
                         }
                     }
-
-                    ((FunctionalElement)item.Attributes).InitializeForCompiler();
                 }
                 catch (DiagramViewModel.Exception connectionExceptionEx)
                 {

@@ -28,9 +28,10 @@ namespace Tumbleweed.Helpers
         public void Start()
         {
             IEnumerable<Channel> channels = Channels.Where(channel => channel.Probe.Diagram.Device.Items.Contains(channel.Probe)).OrderBy(channel => channel.Index).ToList();
-            digitalChannels = channels.Where(channel => channel.Probe.DataType == FunctionalElement.DataType.Boolean).ToList();
-            analogChannels = channels.Where(channel => channel.Probe.DataType == FunctionalElement.DataType.Integer ||
-                                                       channel.Probe.DataType == FunctionalElement.DataType.Real).ToList();
+            // The type is that of the output the probe records, found behind internal sources too.
+            digitalChannels = channels.Where(channel => GetSource(channel.Probe).DataType == FunctionalElement.DataType.Boolean).ToList();
+            analogChannels = channels.Where(channel => GetSource(channel.Probe).DataType == FunctionalElement.DataType.Integer ||
+                                                       GetSource(channel.Probe).DataType == FunctionalElement.DataType.Real).ToList();
             analogSamples.Clear();
             digitalSamples.Clear();
             startTime = DateTime.Now;
@@ -88,6 +89,13 @@ namespace Tumbleweed.Helpers
 
         static string GetOutputValue(Bytecode bytecode, DiagramProbeViewModel probe)
         {
+            ConnectorViewModel source = GetSource(probe);
+            int offset = bytecode.GetFunctionalElementOffset(((FunctionalElement)source.ParentElement.Attributes).IndexForBytecode);
+            return source.ParentElement.GetOutputValue(bytecode, offset, source.Index);
+        }
+
+        static ConnectorViewModel GetSource(DiagramProbeViewModel probe)
+        {
             ConnectorViewModel source = probe.Connection.SourceConnector;
             // An internal source has no record of its own: its value is that of the output feeding
             // its internal sink, followed along chains of internal signals as the compiler rewires them.
@@ -96,8 +104,7 @@ namespace Tumbleweed.Helpers
                 var sink = (DiagramFunctionalElementViewModel)input.AssociatedOutput.DiagramEntity;
                 source = sink.Diagram.GetInputConnectionsOfItem(sink).First().SourceConnector;
             }
-            int offset = bytecode.GetFunctionalElementOffset(((FunctionalElement)source.ParentElement.Attributes).IndexForBytecode);
-            return source.ParentElement.GetOutputValue(bytecode, offset, source.Index);
+            return source;
         }
 
         static string GetProbeName(Channel channel)

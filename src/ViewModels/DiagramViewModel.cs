@@ -574,9 +574,12 @@ namespace Tumbleweed.ViewModels
                         // Add ports to signals
                         foreach (ImportSignal importSignal in importSignalFieldsDialog.ImportSignals)
                         {
-                            SourceSignal sourceSignal = ((DiagramSourceSignalViewModel)GetItem(new Guid(importSignal.Id)))
-                                .Attributes as SourceSignal;
+                            var sourceSignalVM = (DiagramSourceSignalViewModel)GetItem(new Guid(importSignal.Id));
+                            SourceSignal sourceSignal = sourceSignalVM.Attributes as SourceSignal;
+                            // The choice belongs to the import's Add step below, not to a step of its own.
+                            sourceSignalVM.DiagramItemPropertyChangingEvent -= HandleDiagramItemPropertyChangingEvent;
                             sourceSignal.ElementIndex = importSignal.UserChoice.ElementIndex;
+                            sourceSignalVM.DiagramItemPropertyChangingEvent += HandleDiagramItemPropertyChangingEvent;
                         }
                     }
                 }
@@ -1402,6 +1405,13 @@ namespace Tumbleweed.ViewModels
                 item = GetItem(new Guid(xel.Attribute(IdAttributeName).Value));
                 Items.Remove(item);
                 (item as DiagramProbeViewModel)?.Detach();
+                // Links to the removed item go, as in the Delete command; Undo and Redo link the
+                // items found again afterwards.
+                var attributes = (item as DiagramEntityViewModel)?.Attributes;
+                (attributes as Variable)?.DisassociateFromAllValues();
+                (attributes as InternalSinkSignal)?.DisassociateFromAllInputs();
+                if (attributes is VariableValue value) value.ReferencedVariable?.DisassociateFromValue(value);
+                if (attributes is InternalSourceSignal source) source.AssociatedOutput?.DisassociateFromInput(source);
             }
         }
 
@@ -1805,9 +1815,8 @@ namespace Tumbleweed.ViewModels
 
 	    /// <summary>
 	    /// Only functional elements already in Items are obstacles. An item that is also in the
-	    /// checked set is skipped, so a group moved together does not collide with itself. When the
-	    /// checked item is not a functional element, the method returns true at once without
-	    /// checking the rest.
+	    /// checked set is skipped, so a group moved together does not collide with itself. A checked
+	    /// item that is not a functional element is skipped, and the rest are still checked.
 	    /// </summary>
 	    private bool CheckOverlayElements(IList<DiagramEntityViewModel> selectedItemsWithEl, bool isOutputMessageErr = true)
 	    {
@@ -1832,7 +1841,7 @@ namespace Tumbleweed.ViewModels
                         if (!(selectedItem is DiagramFunctionalElementViewModel selFunItem))
                         {
                             // Копейка упала , когда выбираешь связь , и проверяешь ее с др. связями
-                            return true;
+                            break;
                         }
 
                         // На сколько должен увеличиться выбранный для перемещения элемент (функциональный)
