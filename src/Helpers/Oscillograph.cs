@@ -30,8 +30,8 @@ namespace Tumbleweed.Helpers
             IEnumerable<Channel> channels = Channels.Where(channel => channel.Probe.Diagram.Device.Items.Contains(channel.Probe)).OrderBy(channel => channel.Index).ToList();
             // The type is that of the output the probe records, found behind internal sources too.
             digitalChannels = channels.Where(channel => GetSource(channel.Probe).DataType == FunctionalElement.DataType.Boolean).ToList();
-            analogChannels = channels.Where(channel => GetSource(channel.Probe).DataType == FunctionalElement.DataType.Integer ||
-                                                       GetSource(channel.Probe).DataType == FunctionalElement.DataType.Real).ToList();
+            analogChannels = channels.Where(channel => GetSource(channel.Probe).DataType is FunctionalElement.DataType.Integer or
+                                                       FunctionalElement.DataType.Real).ToList();
             analogSamples.Clear();
             digitalSamples.Clear();
             startTime = DateTime.Now;
