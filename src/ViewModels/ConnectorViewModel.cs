@@ -350,11 +350,11 @@ namespace Tumbleweed.ViewModels
             {
                 // The prefix is lowered before the lookup, so the type is matched in lower case. A
                 // suffix with any non-digit after the first digit fails the number parse.
-                var typeStrV = connectorName.Substring(0, digitIdx).ToLowerInvariant();
+                var typeName = connectorName.Substring(0, digitIdx).ToLowerInvariant();
 
                 type = (ConnectorType)
                     ConnectorTypeToNameConverter.Instance
-                    .ConvertBack(typeStrV, null, null, null);
+                    .ConvertBack(typeName, null, null, null);
                 if (type != ConnectorType.Unknown
                     && index >= 0)
                 {
@@ -393,22 +393,22 @@ namespace Tumbleweed.ViewModels
         /// <summary>
         /// Copy constructor
         /// </summary>
-        /// <param name="obj">View Model object</param>
-        public ConnectorViewModel(ConnectorViewModel obj)
+        /// <param name="source">View Model object</param>
+        public ConnectorViewModel(ConnectorViewModel source)
         {
             // A null source leaves every property at its default and ParentElement null.
-            if (obj != null)
+            if (source != null)
             {
-                this.Type = obj.Type;
-                this.Orientation = obj.Orientation;
-                this.InitialDataType = obj.InitialDataType;
-                this.DataType = obj.DataType;
-                this.Index = obj.Index;
+                this.Type = source.Type;
+                this.Orientation = source.Orientation;
+                this.InitialDataType = source.InitialDataType;
+                this.DataType = source.DataType;
+                this.Index = source.Index;
                 // The parent is shared with the source, not copied. Sizes and visibility are not
                 // copied and keep their defaults.
-                this.ParentElement = obj.ParentElement;
+                this.ParentElement = source.ParentElement;
                 // The state is copied through the field, so no change notice is raised.
-                this.state = obj.state;
+                this.state = source.state;
             }
         }
     }

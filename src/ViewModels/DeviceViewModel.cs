@@ -581,20 +581,20 @@ namespace Tumbleweed.ViewModels
         public bool InitializeSinkSignal(DiagramSinkSignalViewModel signal)
         {
             bool result = true;
-            String shortNamePostfix;
-            String fullNamePostfix;
+            String shortNamePrefix;
+            String fullNamePrefix;
             IEnumerable<DiagramSinkSignalViewModel> sinkSignals;
             if (signal is DiagramBinarySinkSignalViewModel)
             {
                 sinkSignals = BinarySinkSignals;
-                shortNamePostfix = "ДВых";
-                fullNamePostfix = "Дискретный выход";
+                shortNamePrefix = "ДВых";
+                fullNamePrefix = "Дискретный выход";
             }
             else
             {
                 sinkSignals = AnalogSinkSignals;
-                shortNamePostfix = "АВых";
-                fullNamePostfix = "Аналоговый выход";
+                shortNamePrefix = "АВых";
+                fullNamePrefix = "Аналоговый выход";
             }
 
             // The outputs of both kinds across all diagrams are compared with the combined output
@@ -629,8 +629,8 @@ namespace Tumbleweed.ViewModels
                 // User-facing numbers are 1-based, so index 2 becomes "ДВых 3".
                 var number = attributes.ElementIndex + 1;
 
-                attributes.ShortName = $"{shortNamePostfix} {number}";
-                attributes.FullName = $"{fullNamePostfix} {number}";
+                attributes.ShortName = $"{shortNamePrefix} {number}";
+                attributes.FullName = $"{fullNamePrefix} {number}";
             }
             else
             {

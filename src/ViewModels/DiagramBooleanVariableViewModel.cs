@@ -33,7 +33,7 @@ namespace Tumbleweed.ViewModels
         {
             ++offset;   // datatype, let's assume that it is always should be Boolean
             string stringInputValue = GetInputValue(bytecode, ref offset);
-            int variableIndex = (int)bytecode.ToUInt16(ref offset);
+            int variableIndex = bytecode.ToUInt16(ref offset);
 
             bytecode.SetVariableValue(variableIndex, 
                 bool.Parse(stringInputValue));

@@ -372,14 +372,14 @@ namespace Tumbleweed.ViewModels
                             {
                                 if (connSegmentEnumarator.Current.IsVertical)
                                 {
-                                    Point? point00 = currentConnSegmentEnumarator.Current.FindIntersectionPoint(connSegmentEnumarator.Current);
+                                    Point? intersection = currentConnSegmentEnumarator.Current.FindIntersectionPoint(connSegmentEnumarator.Current);
 
-                                    if (point00 != null)
+                                    if (intersection != null)
                                     {
                                         // point0 becomes the side where the pen reaches the
                                         // crossing and point1 the side where it leaves, both on
                                         // the horizontal line.
-                                        Point point0 = (Point)point00, point1 = (Point)point00;
+                                        Point point0 = (Point)intersection, point1 = (Point)intersection;
                                         var hop = new List<PathSegment>();
                                         crossings.Add((Math.Abs(point0.X - currentConnSegmentEnumarator.Current.StartPoint.X), hop));
 

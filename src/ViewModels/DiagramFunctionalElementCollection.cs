@@ -643,20 +643,20 @@ namespace Tumbleweed.ViewModels
         {
             offset++;   // SWC
             
-            bool signalA = bool.Parse(GetInputValue(bytecode, ref offset));
-            bool signalB = bool.Parse(GetInputValue(bytecode, ref offset));
+            bool setSignal = bool.Parse(GetInputValue(bytecode, ref offset));
+            bool resetSignal = bool.Parse(GetInputValue(bytecode, ref offset));
 
             // Execute skips the same 4-byte slot so that Q sits at the same position
             // SetOutputStates and GetOutputValue expect.
             offset += 4;  // Previous state
 
             // Reset is checked first, so it wins when S and R are both true.
-            if (signalB == true)
+            if (resetSignal == true)
             {
                 bytecode.FromBoolean(false, ref offset);
 
             }
-            else if (signalA == true)
+            else if (setSignal == true)
             {
                 bytecode.FromBoolean(true, ref offset);
             }
@@ -714,17 +714,17 @@ namespace Tumbleweed.ViewModels
         {
             offset++;   // SWC
 
-            bool signalA = bool.Parse(GetInputValue(bytecode, ref offset));
-            bool signalB = bool.Parse(GetInputValue(bytecode, ref offset));
+            bool setSignal = bool.Parse(GetInputValue(bytecode, ref offset));
+            bool resetSignal = bool.Parse(GetInputValue(bytecode, ref offset));
 
             // Reset has priority over set, same as the memory variant, but Q follows straight
             // after the input states.
-            if (signalB == true)
+            if (resetSignal == true)
             {
                 bytecode.FromBoolean(false, ref offset);
 
             }
-            else if (signalA == true)
+            else if (setSignal == true)
             {
                 bytecode.FromBoolean(true, ref offset);
             }

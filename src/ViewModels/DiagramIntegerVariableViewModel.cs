@@ -32,7 +32,7 @@ namespace Tumbleweed.ViewModels
         {
             ++offset;   // datatype, let's assume that it is always should be Integer
             string stringInputValue = GetInputValue(bytecode, ref offset);
-            int variableIndex = (int)bytecode.ToUInt16(ref offset);
+            int variableIndex = bytecode.ToUInt16(ref offset);
 
             bytecode.SetVariableValue(variableIndex,
                 int.Parse(stringInputValue, System.Threading.Thread.CurrentThread.CurrentUICulture));

@@ -53,7 +53,7 @@ namespace Tumbleweed.ViewModels
 
         public override string GetOutputValue(Bytecode bytecode, int offset, int outputIndex)
         {
-            return $"false";
+            return "false";
         }
     }
 }

@@ -46,8 +46,7 @@ namespace Tumbleweed.ViewModels
         public override string GetOutputValue(Bytecode bytecode, int offset, int outputIndex)
         {
             offset += 7;
-            var state = bytecode.ToBoolean(ref offset);
-            return state.ToString();
+            return bytecode.ToBoolean(ref offset).ToString();
         }
     }
 }

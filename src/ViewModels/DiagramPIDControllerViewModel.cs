@@ -141,8 +141,8 @@ namespace Tumbleweed.ViewModels
             // Incremental (velocity-form) coefficients. The control cycle is in milliseconds here,
             // so the coefficients' time scale depends on that unit.
             float k1 = coefD / (float)controlCycleMs;
-            float k2 = (float)coefP + (float)coefI * (float)controlCycleMs + k1;
-            float k3 = -(float)coefP - 2 * k1;
+            float k2 = coefP + coefI * (float)controlCycleMs + k1;
+            float k3 = -coefP - 2 * k1;
 
             // The output and history are written back starting here, once they have been read.
             int outputOffset = offset;

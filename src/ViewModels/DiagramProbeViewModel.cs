@@ -59,7 +59,7 @@ namespace Tumbleweed.ViewModels
             xelement.SetAttributeValue(ChannelIndexAttributeName, channelIndex.ToString());
             // Written with the current culture and read back with either decimal separator, so files
             // move between cultures.
-            xelement.SetAttributeValue(PositionAttributeName, (Position).ToString());
+            xelement.SetAttributeValue(PositionAttributeName, Position.ToString());
             
             return base.ToXElement(xelement);
         }

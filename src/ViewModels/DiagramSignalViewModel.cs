@@ -8,7 +8,7 @@ namespace Tumbleweed.ViewModels
         public DiagramSignalViewModel(DiagramViewModel parentDiagram)
         : base(parentDiagram)
         {
-            // Both shown subclasses widen this to 200.
+            // Both subclasses widen this to 200.
             Width = 125;
         }
     }

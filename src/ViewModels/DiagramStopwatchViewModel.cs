@@ -57,14 +57,14 @@ namespace Tumbleweed.ViewModels
 
         public override int SetOutputStates(byte[] bytes, int offset)
         {
-            // The stored count is a 4-byte integer after 12 skipped bytes, shown on the output in
-            // seconds.
-            offset += 12;
+            // The stored count is a 4-byte integer after the input references, shown on the output
+            // in seconds.
+            offset += FunctionalElement.StatesOfReferences.SizeOf();
             Stopwatch stw = (Stopwatch)Attributes;
             stw.Milliseconds = BitConverter.ToInt32(bytes, offset);
             offset += 4;
 
-            SetStateOfOutput(Outputs[0], (string)MsToSecondsConverter.Instance.Convert(
+            SetStateOfOutput(Outputs[MillisecondOutputIndex], (string)MsToSecondsConverter.Instance.Convert(
                     stw.Milliseconds, null, null, System.Threading.Thread.CurrentThread.CurrentUICulture));
             return offset;
         }
@@ -97,7 +97,7 @@ namespace Tumbleweed.ViewModels
         public override string GetOutputValue(Bytecode bytecode, int offset, int outputIndex)
         {
             // One byte more than SetOutputStates skips, to step over the datatype byte.
-            offset += 13;
+            offset += 1 + FunctionalElement.StatesOfReferences.SizeOf();
             return (string)MsToSecondsConverter.Instance.Convert(
                     bytecode.ToInt32(ref offset), null, null, System.Threading.Thread.CurrentThread.CurrentUICulture);
         }

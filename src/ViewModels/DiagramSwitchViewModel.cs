@@ -24,14 +24,14 @@ namespace Tumbleweed.ViewModels
 
         public override int SetOutputStates(byte[] bytes, int offset)
         {
-            offset += 12;   // Skip input states
+            offset += FunctionalElement.StatesOfReferences.SizeOf();   // Skip input states
 
             return SetStateOfOutput(Outputs[0], bytes, offset);
         }
 
         public override string GetOutputValue(Bytecode bytecode, int offset, int outputIndex)
         {
-            offset += 13;   // Skip SWC and input states
+            offset += 1 + FunctionalElement.StatesOfReferences.SizeOf();   // Skip SWC and input states
 
             return bytecode.ToBoolean(ref offset).ToString();
         }
