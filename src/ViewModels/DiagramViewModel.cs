@@ -426,10 +426,10 @@ namespace Tumbleweed.ViewModels
                 // value.
                 number = int.Parse(attribute.Value);
             }
-            var firstOrDefault = xelement.Attributes(NameAttributeName).FirstOrDefault();
+            var nameAttribute = xelement.Attributes(NameAttributeName).FirstOrDefault();
             // A missing Name attribute gets DefaultName. For example, a diagram saved with a null
             // Name and Number 3 comes back as "Схема 3".
-            name = firstOrDefault == null ? DefaultName : firstOrDefault.Value;
+            name = nameAttribute == null ? DefaultName : nameAttribute.Value;
             // Both times default to now and are replaced only when the attribute parses.
             // ToXElement writes them in the "u" format with a trailing Z. DateTime.TryParse turns
             // such a value into local time, matching the local DateTime.Now used elsewhere.
@@ -437,24 +437,24 @@ namespace Tumbleweed.ViewModels
             CreationTime = DateTime.Now;
             ModificationTime = DateTime.Now;
             attribute = xelement.Attribute(CreationTimeAttributeName);
-            if (attribute != null && DateTime.TryParse(attribute.Value, out DateTime temp))
+            if (attribute != null && DateTime.TryParse(attribute.Value, out DateTime parsedTime))
             {
-                CreationTime = temp;
+                CreationTime = parsedTime;
             }
             attribute = xelement.Attribute(ModificationTimeAttributeName);
-            if (attribute != null && DateTime.TryParse(attribute.Value, out temp))
+            if (attribute != null && DateTime.TryParse(attribute.Value, out parsedTime))
             {
-                ModificationTime = temp;
+                ModificationTime = parsedTime;
             }
 
-            var result = xelement.Elements();
+            var childElements = xelement.Elements();
             try
             {
                 // There are three passes over the same children: plain items first, then
                 // connections, then probes. A connection finds its end elements by id and a probe
                 // attaches to a connection, so each pass needs the previous pass's items already
                 // in Items.
-                foreach (XElement xel in result)
+                foreach (XElement xel in childElements)
                 {
                     if (xel.Name != "Connection" && xel.Name != "OscillographProbe")
                     {
@@ -463,7 +463,7 @@ namespace Tumbleweed.ViewModels
                         Items.Add(item);
                     }
                 }
-                foreach (XElement xel in result)
+                foreach (XElement xel in childElements)
                 {
                     if (xel.Name == "Connection")
                     {
@@ -472,7 +472,7 @@ namespace Tumbleweed.ViewModels
                         Items.Add(item);
                     }
                 }
-                foreach (XElement xel in result)
+                foreach (XElement xel in childElements)
                 {
                     if (xel.Name == "OscillographProbe")
                     {
@@ -507,9 +507,9 @@ namespace Tumbleweed.ViewModels
                 Owner = System.Windows.Application.Current.MainWindow
             };
 
-            // result is a lazy sequence over the XML children, and each of the three passes below
+            // childElements is a lazy sequence over the XML children, and each of the three passes below
             // enumerates it again.
-            var result = xElement.Elements();
+            var childElements = xElement.Elements();
 
             // Create a copy of the current items.
             var oldItems = new ObservableCollection<DiagramItemViewModelBase>(Items);
@@ -519,7 +519,7 @@ namespace Tumbleweed.ViewModels
             try
             {
                 // Recreate all diagram items with imported data.
-                foreach (XElement xel in result)
+                foreach (XElement xel in childElements)
                 {
                     // Same three-pass order as FromXElement. Source signals are also handed to the
                     // import dialog so the user can choose their element indexes.
@@ -539,7 +539,7 @@ namespace Tumbleweed.ViewModels
                         }
                     }
                 }
-                foreach(XElement xel in result)
+                foreach(XElement xel in childElements)
                 {
                     if (xel.Name == "Connection")
                     {
@@ -552,7 +552,7 @@ namespace Tumbleweed.ViewModels
                         }
                     }
                 }
-                foreach(XElement xel in result)
+                foreach(XElement xel in childElements)
                 {
                     if (xel.Name == "OscillographProbe")
                     {
@@ -628,14 +628,14 @@ namespace Tumbleweed.ViewModels
                 // number.
                 Number = int.Parse(attribute.Value);
             }
-            var firstOrDefault = xElement.Attributes(NameAttributeName).FirstOrDefault();
-            if (firstOrDefault == null)
+            var nameAttribute = xElement.Attributes(NameAttributeName).FirstOrDefault();
+            if (nameAttribute == null)
             {
                 Name = DefaultName;
             }
             else
             {
-                Name = firstOrDefault.Value;
+                Name = nameAttribute.Value;
             }
             HasUnsavedChanges = true;
         }
@@ -930,7 +930,7 @@ namespace Tumbleweed.ViewModels
             // relative order at the bottom and selected items take the top range. Example with 5
             // items and 2 selected: the selected get 3 and 4, the rest get 0, 1 and 2. All items
             // are snapshotted because all may change.
-            var allItems = Items.OrderBy(item => item.ZIndex).Select(item => item).ToList();
+            var allItems = Items.OrderBy(item => item.ZIndex).ToList();
             int countOfAll = allItems.Count;
             int j = 0;
             int noSelectedItemsIndex = 0;
@@ -942,8 +942,7 @@ namespace Tumbleweed.ViewModels
                 // Перемещение
                 if (selectedItems.Contains(item))
                 {
-                    int newIndex = countOfAll - selectedItems.Count + j++;
-                    item.ZIndex = newIndex;
+                    item.ZIndex = countOfAll - selectedItems.Count + j++;
                 }
                 else
                 {
@@ -1017,8 +1016,7 @@ namespace Tumbleweed.ViewModels
                 // Перемещение
                 if (selectedItems.Contains(item))
                 {
-                    int newIndex = j++;
-                    item.ZIndex = newIndex;
+                    item.ZIndex = j++;
                 }
                 else
                 {
@@ -1038,17 +1036,17 @@ namespace Tumbleweed.ViewModels
             // Max, Min and Average throw InvalidOperationException on an empty sequence, so each
             // align and centre command needs at least one selected entity. Connections and other
             // non-entity items are ignored.
-            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>().Select(item => item);
-            double maxHeight = selectedItems.Max(item => item.Top + item.Height);
+            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>();
+            double maxBottom = selectedItems.Max(item => item.Top + item.Height);
             // The integer casts truncate the bottom edge down to a multiple of 25. Example: a
             // lowest bottom of 137.5 becomes 125, and an item 50 high gets Top 75.
-            maxHeight = ((int)maxHeight / (int)GridCellHeight) * GridCellHeight;
+            maxBottom = ((int)maxBottom / (int)GridCellHeight) * GridCellHeight;
 
             foreach (DiagramEntityViewModel itemVM in selectedItems)
             {
                 oldItems.Add(itemVM.ToXElement());
 
-                itemVM.Top = maxHeight - itemVM.Height;
+                itemVM.Top = maxBottom - itemVM.Height;
             }
 
             CheckModification(oldItems);
@@ -1059,16 +1057,16 @@ namespace Tumbleweed.ViewModels
         {
             var oldItems = new List<XElement>();
 
-            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>().Select(item => item);
-            double minHeight = selectedItems.Min(item => item.Top);
+            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>();
+            double minTop = selectedItems.Min(item => item.Top);
             // The top edge is truncated to the cell grid, so a minimum Top of 37 becomes 25.
-            minHeight = ((int)minHeight / (int)GridCellHeight) * GridCellHeight;
+            minTop = ((int)minTop / (int)GridCellHeight) * GridCellHeight;
 
             foreach (DiagramEntityViewModel itemVM in selectedItems)
             {
                 oldItems.Add(itemVM.ToXElement());
 
-                itemVM.Top = minHeight;
+                itemVM.Top = minTop;
             }
 
             CheckModification(oldItems);
@@ -1079,16 +1077,16 @@ namespace Tumbleweed.ViewModels
         {
             var oldItems = new List<XElement>();
 
-            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>().Select(item => item);
-            double minWidth = selectedItems.Min(item => item.Left);
+            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>();
+            double minLeft = selectedItems.Min(item => item.Left);
             // Left is truncated the same way, so 60 becomes 50.
-            minWidth = ((int)minWidth / (int)GridCellWidth) * GridCellWidth;
+            minLeft = ((int)minLeft / (int)GridCellWidth) * GridCellWidth;
 
             foreach (DiagramEntityViewModel itemVM in selectedItems)
             {
                 oldItems.Add(itemVM.ToXElement());
 
-                itemVM.Left = minWidth;
+                itemVM.Left = minLeft;
             }
 
             CheckModification(oldItems);
@@ -1099,17 +1097,17 @@ namespace Tumbleweed.ViewModels
         {
             var oldItems = new List<XElement>();
 
-            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>().Select(item => item);
-            double maxWidth = selectedItems.Max(item => item.Left + item.Width);
+            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>();
+            double maxRight = selectedItems.Max(item => item.Left + item.Width);
             // The right edge is truncated to the cell grid, then each item's width is subtracted.
             // Example: 180 becomes 175, so an item 50 wide gets Left 125.
-            maxWidth = ((int)maxWidth / (int)GridCellWidth) * GridCellWidth;
+            maxRight = ((int)maxRight / (int)GridCellWidth) * GridCellWidth;
 
             foreach (DiagramEntityViewModel itemVM in selectedItems)
             {
                 oldItems.Add(itemVM.ToXElement());
 
-                itemVM.Left = maxWidth - itemVM.Width;
+                itemVM.Left = maxRight - itemVM.Width;
             }
 
             CheckModification(oldItems);
@@ -1141,17 +1139,17 @@ namespace Tumbleweed.ViewModels
         {
             var oldItems = new List<XElement>();
 
-            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>().Select(item => item);
+            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>();
             // The target is the mean of the item centres, not the centre of their bounding box,
             // and each Left is truncated to the cell grid. Example: centres 100 and 150 give 125,
             // so an item 40 wide gets 105, truncated to 100.
-            double centreHorizontalWidth = selectedItems.Average(item => item.Left + (item.Width / 2));
+            double averageCentreX = selectedItems.Average(item => item.Left + (item.Width / 2));
 
             foreach (DiagramEntityViewModel itemVM in selectedItems)
             {
                 oldItems.Add(itemVM.ToXElement());
 
-                itemVM.Left = ((int)(centreHorizontalWidth - (itemVM.Width / 2)) / (int)GridCellWidth) * GridCellWidth;
+                itemVM.Left = ((int)(averageCentreX - (itemVM.Width / 2)) / (int)GridCellWidth) * GridCellWidth;
             }
 
             CheckModification(oldItems);
@@ -1162,16 +1160,16 @@ namespace Tumbleweed.ViewModels
         {
             var oldItems = new List<XElement>();
 
-            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>().Select(item => item);
+            var selectedItems = SelectedItems.OfType<DiagramEntityViewModel>();
             // This is the horizontal centring rule on the vertical axis, with the 25-unit cell
             // height as the grid.
-            double centreVerticalHeight = selectedItems.Average(item => item.Top + (item.Height / 2));
+            double averageCentreY = selectedItems.Average(item => item.Top + (item.Height / 2));
 
             foreach (DiagramEntityViewModel itemVM in selectedItems)
             {
                 oldItems.Add(itemVM.ToXElement());
 
-                itemVM.Top = ((int)(centreVerticalHeight - (itemVM.Height / 2)) / (int)GridCellHeight) * GridCellHeight;
+                itemVM.Top = ((int)(averageCentreY - (itemVM.Height / 2)) / (int)GridCellHeight) * GridCellHeight;
             }
 
             CheckModification(oldItems);
@@ -1238,14 +1236,14 @@ namespace Tumbleweed.ViewModels
         {
             // True is returned when nothing is checked: no selection, or the first selected item's
             // height is unchanged.
-            bool yesWeDetectedOverlay = true;
+            bool noOverlayFound = true;
 
             if ((SelectedItems.Count != 0) && ((SelectedItems[0] as DiagramEntityViewModel).Height != oldHeight))
             {
-                yesWeDetectedOverlay = CheckOverlayElementsToDrag(SelectedItems, false);
+                noOverlayFound = CheckOverlayElementsToDrag(SelectedItems, false);
             }
 
-            return yesWeDetectedOverlay;
+            return noOverlayFound;
         }
 
         #endregion
@@ -1285,9 +1283,9 @@ namespace Tumbleweed.ViewModels
                     // only Old.
                     case DiagramActionType.Properties:
                         DiagramItemViewModelBase item;
-                        foreach (var ixen in action.Old)
+                        foreach (var xel in action.Old)
                         {
-                            item = GetItem(new Guid(ixen.Attribute(IdAttributeName).Value));
+                            item = GetItem(new Guid(xel.Attribute(IdAttributeName).Value));
                             action.New.Add(item.ToXElement());
                         }
                         DoModification(action.Old);
@@ -1497,9 +1495,9 @@ namespace Tumbleweed.ViewModels
                 // parents and connections. The mapping is stored before the add, so connections to
                 // an element not found in Items under its new id fail the null check below. The
                 // first false result ends the loop, and later elements are not pasted.
-                Guid temp = Guid.NewGuid();
-                newIdReferences.Add(elementVM.Id, temp);
-                elementVM.Id = temp;
+                Guid newElementId = Guid.NewGuid();
+                newIdReferences.Add(elementVM.Id, newElementId);
+                elementVM.Id = newElementId;
 
                 // Probes are added after the connections, below.
                 if (elementVM is DiagramProbeViewModel)
@@ -1700,29 +1698,29 @@ namespace Tumbleweed.ViewModels
 
                     // Calculates the number of free columns left/right and rows up/bottom
                     // Select the four extreme coordinates values from the paste list elements items
-                    double leftmostWidth = 0;
-                    double topmostHeight = 0;
+                    double leftmost = 0;
+                    double topmost = 0;
                     // The group is moved so that its leftmost and topmost edges sit at 0, then one
                     // cell to the right. Example: Lefts 100 and 150 with Tops 50 and 75 become
                     // Lefts 25 and 75 with Tops 0 and 25.
                     if (pasteListElementsVM.Count > 0)
                     {
-                        leftmostWidth = pasteListElementsVM[0].Left;
-                        topmostHeight = pasteListElementsVM[0].Top;
+                        leftmost = pasteListElementsVM[0].Left;
+                        topmost = pasteListElementsVM[0].Top;
                     }
 
                     foreach (DiagramEntityViewModel diagramItem in pasteListElementsVM)
                     {
-                        leftmostWidth = Math.Min(leftmostWidth, diagramItem.Left);
-                        topmostHeight = Math.Min(topmostHeight, diagramItem.Top);
+                        leftmost = Math.Min(leftmost, diagramItem.Left);
+                        topmost = Math.Min(topmost, diagramItem.Top);
                     }
 
-                    foreach (var value in pasteListElementsVM)
+                    foreach (var diagramItem in pasteListElementsVM)
                     {
-                        value.Left -= leftmostWidth;
-                        value.Top -= topmostHeight;
+                        diagramItem.Left -= leftmost;
+                        diagramItem.Top -= topmost;
 
-                        value.Left += GridCellWidth;
+                        diagramItem.Left += GridCellWidth;
                     }
 
                     // Diagram item paste preview has to be a bit wider than the current diagram
@@ -1821,18 +1819,18 @@ namespace Tumbleweed.ViewModels
 	    private bool CheckOverlayElements(IList<DiagramEntityViewModel> selectedItemsWithEl, bool isOutputMessageErr = true)
 	    {
             // Для элементов всех типов (не связи)
-            IList<DiagramEntityViewModel> alotOfItems = new List<DiagramEntityViewModel>();
+            IList<DiagramEntityViewModel> diagramEntities = new List<DiagramEntityViewModel>();
             for (int i = 0; i < Items.Count; i++)
             {
-                if (Items[i] is DiagramEntityViewModel diagrWithEl)
+                if (Items[i] is DiagramEntityViewModel entity)
                 {
-                    alotOfItems.Add(diagrWithEl);
+                    diagramEntities.Add(entity);
                 }
             }
 
             foreach (var selectedItem in selectedItemsWithEl)
             {
-                foreach (var item in alotOfItems)
+                foreach (var item in diagramEntities)
                 {
                     // Функциональные элементы
                     if (item is DiagramFunctionalElementViewModel diaItem)
@@ -1846,23 +1844,23 @@ namespace Tumbleweed.ViewModels
 
                         // На сколько должен увеличиться выбранный для перемещения элемент (функциональный)
                         // данное значение необходимо, для связей разбросанных по всей рабочей плоскости.
-                        int increaseWidthForSelItem = ((selFunItem.NumberOfInputs != 0) ? 1 : 0) * (int)GridCellWidth;
+                        int leftMarginForSelItem = ((selFunItem.NumberOfInputs != 0) ? 1 : 0) * (int)GridCellWidth;
                         // Each element gets one extra cell of room on the left when it has inputs
                         // and on the right when it has outputs. There is no vertical margin, and
                         // touching edges do not count as overlap. Example: two elements 50 wide,
                         // both with inputs and outputs, at Left 0 and 100 extend to -25..75 and
                         // 75..175. They only touch and pass, so their bodies need a 50-unit gap.
-                        int increaseHeightForSelItem = ((selFunItem.NumberOfOutputs != 0) ? 1 : 0) * (int)GridCellWidth;
+                        int rightMarginForSelItem = ((selFunItem.NumberOfOutputs != 0) ? 1 : 0) * (int)GridCellWidth;
 
                         // На сколько должен увеличиться элемент , проверяемый на пересечение (функциональный)
                         // данное значение необходимо, для связей разбросанных по всей рабочей плоскости.
-                        int increaseWidthForItem = ((diaItem.NumberOfInputs != 0) ? 1 : 0) * (int)GridCellWidth;
-                        int increaseHeightForItem = ((diaItem.NumberOfOutputs != 0) ? 1 : 0) * (int)GridCellWidth;
+                        int leftMarginForItem = ((diaItem.NumberOfInputs != 0) ? 1 : 0) * (int)GridCellWidth;
+                        int rightMarginForItem = ((diaItem.NumberOfOutputs != 0) ? 1 : 0) * (int)GridCellWidth;
 
                         if (!((selectedItem.Top >= diaItem.Top + diaItem.Height)
-                            || (selectedItem.Left - increaseWidthForSelItem >= diaItem.Left + diaItem.Width + increaseHeightForItem)
+                            || (selectedItem.Left - leftMarginForSelItem >= diaItem.Left + diaItem.Width + rightMarginForItem)
                             || (selectedItem.Top + selectedItem.Height <= diaItem.Top)
-                            || (selectedItem.Left + selectedItem.Width + increaseHeightForSelItem <= diaItem.Left - increaseWidthForItem)))
+                            || (selectedItem.Left + selectedItem.Width + rightMarginForSelItem <= diaItem.Left - leftMarginForItem)))
                         {
                             bool isOverlayJustMyself = false;
 
@@ -1945,9 +1943,9 @@ namespace Tumbleweed.ViewModels
         /// </summary>
         private void UpdateZIndex()
         {
-            var temp = Items.OrderBy(item => item.ZIndex).ToList();
+            var itemsByZIndex = Items.OrderBy(item => item.ZIndex).ToList();
             int newIndex = 1;
-            foreach (var item in temp)
+            foreach (var item in itemsByZIndex)
             {
                 item.ZIndex = newIndex++;
             }
@@ -2010,7 +2008,7 @@ namespace Tumbleweed.ViewModels
             var action = new DiagramActionUnit(DiagramActionType.Delete);
 
 	        // Make sure all selected functional elements get removed properly.
-	        ICollection<DiagramFunctionalElementViewModel> selectedFunctionalElements = SelectedItems.Where(item => item is DiagramFunctionalElementViewModel).Select(item => item as DiagramFunctionalElementViewModel).ToList();
+	        ICollection<DiagramFunctionalElementViewModel> selectedFunctionalElements = SelectedItems.OfType<DiagramFunctionalElementViewModel>().ToList();
 	        foreach (DiagramFunctionalElementViewModel functionalElement in selectedFunctionalElements)
 	        {
 		        // Look for any connections that might involve the element to remove.
@@ -2047,9 +2045,9 @@ namespace Tumbleweed.ViewModels
 
 	                unregisterInternalSinkSignal = true;
                 }
-                else if (item is DiagramInternalSourceSignalViewModel openInternalSignal)
+                else if (item is DiagramInternalSourceSignalViewModel internalSourceSignal)
                 {
-                    InternalSourceSignal source = openInternalSignal.Attributes as InternalSourceSignal;
+                    InternalSourceSignal source = internalSourceSignal.Attributes as InternalSourceSignal;
                     source?.AssociatedOutput?.DisassociateFromInput(source);
                 }
                 else if (item is DiagramVariableViewModel variableSignal)
@@ -2143,9 +2141,9 @@ namespace Tumbleweed.ViewModels
 
 		    if (isSuccess)
 		    {
-			    if (parameter is DiagramInternalSinkSignalViewModel displayInternalSignal)
+			    if (parameter is DiagramInternalSinkSignalViewModel internalSinkSignal)
 			    {
-				    var signal = (InternalSinkSignal) displayInternalSignal.Attributes;
+				    var signal = (InternalSinkSignal) internalSinkSignal.Attributes;
 				    // Count the number of diagrams where the signal will be serialized.
 				    signal.NumberOfDiagram = this.Number;
 				    // Count the number of inputs on all diagrams belonging to the project.
@@ -2169,9 +2167,8 @@ namespace Tumbleweed.ViewModels
                 // Вставка в схему
                 if (parameter is DiagramItemViewModelBase item)
                 {
-                    var selectedItem = new List<DiagramItemViewModelBase>() { item };
                     // У всех элементов exept DiagramConnectionViewModel
-                    if (CheckOverlayElementsToDrag(selectedItem, true))
+                    if (CheckOverlayElementsToDrag(new List<DiagramItemViewModelBase> { item }, true))
                     {
                         item.Diagram = this;
                         // Subscribing here makes later property changes of the item record
@@ -2205,23 +2202,22 @@ namespace Tumbleweed.ViewModels
         /// </summary>
         public bool CheckSignals()
         {
-            bool isCorrect = false;
+            bool hasInvalidSignal = false;
 
             foreach (DiagramSignalViewModel signal in Signals)
             {
                 // В внутренних стоков и значения переменной в диаграмме нет индексов.
                 if (!(signal is DiagramSinkSignalViewModel) && !(signal is DiagramInternalSourceSignalViewModel))
                 {
-                    Signal temp = (Signal)signal.Attributes;
-                    signal.IsInvalid = (temp.ElementIndex == -1);
+                    signal.IsInvalid = ((Signal)signal.Attributes).ElementIndex == -1;
                 }
                 if (signal.IsInvalid)
                 {
-                    isCorrect = true;
+                    hasInvalidSignal = true;
                 }
             }
 
-            return !isCorrect; // возвращается противоположное значение
+            return !hasInvalidSignal;
         }
 
         /// <summary>

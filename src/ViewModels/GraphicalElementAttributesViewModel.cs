@@ -123,17 +123,17 @@ namespace Tumbleweed.ViewModels
                 }
             }
 
-            xlineColor = xelement.Attribute(FillColorAttributeName);
-            if (xlineColor != null) 
+            XAttribute xfillColor = xelement.Attribute(FillColorAttributeName);
+            if (xfillColor != null) 
             {
                 // Same as above
-                if (int.TryParse(xlineColor.Value, out int colotIndex))
+                if (int.TryParse(xfillColor.Value, out int colorIndex))
                 {
-                    FillBrush = Helpers.Colors.GetBrushByIndex(colotIndex);
+                    FillBrush = Helpers.Colors.GetBrushByIndex(colorIndex);
                 }
                 else
                 {
-                    FillBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(xlineColor.Value));
+                    FillBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString(xfillColor.Value));
                 }
             }       
         }

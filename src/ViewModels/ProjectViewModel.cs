@@ -130,7 +130,7 @@ namespace Tumbleweed.ViewModels
         /// Compared with the hash at the start of each reported state. Only a match lets live
         /// values be applied.
         /// </summary>
-        readonly byte[] latestBytecodeHash = new byte[16];
+        readonly byte[] latestBytecodeHash = new byte[Bytecode.SizeOfBytecodeHash];
 
         /// <summary>
         /// A project-less device keeps Device non-null before Initialize runs.
@@ -164,7 +164,7 @@ namespace Tumbleweed.ViewModels
                 // still has something to be compared against.
                 if (project.Bytecode != null)
                 {
-                    Bytecode.CopyBytecodeHash(project.Bytecode, 20, latestBytecodeHash, 0);
+                    Bytecode.CopyBytecodeHash(project.Bytecode, Bytecode.OffsetOfBytecodeHash, latestBytecodeHash, 0);
                     Log.Logger.Debug($"Initialize(): Bytecode:\n{Utils.DumpBytes(this.project.Bytecode)}");
                 }
                 else
@@ -297,7 +297,7 @@ namespace Tumbleweed.ViewModels
 
                         // Skips the 16 hash bytes. Example: with 2 booleans and 1 integer, the
                         // booleans sit at 18–19, the integer at 22–25 and the float count at 26.
-                        offset += 16;
+                        offset += Bytecode.SizeOfBytecodeHash;
 
                         // BitConverter reads in host byte order. Variable i maps to the device's
                         // i-th variable of that type, so both orders must agree.
@@ -398,7 +398,7 @@ namespace Tumbleweed.ViewModels
                 Log.Logger.Debug($"}} Bytecode");
 
                 // Пропускаем хэш
-                offset = 36;
+                offset = Bytecode.OffsetOfBytecodeHash + Bytecode.SizeOfBytecodeHash;
 
                 // Variables start from the initial values stored in the bytecode; each read
                 // advances offset.

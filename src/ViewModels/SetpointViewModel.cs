@@ -53,9 +53,8 @@ namespace Tumbleweed.ViewModels
         {
             ShortName = xelement.Attribute(ShortNameAttribute)?.Value;
             FullName = xelement.Attribute(FullNameAttribute)?.Value;
-            // A missing or unparsable Id becomes uint.MaxValue, the same value as
-            // InvalidSetpointID.
-            ID = uint.TryParse(xelement.Attribute(SetpointIDAttribute)?.Value, out uint id) ? id : uint.MaxValue;
+            // A missing or unparsable Id becomes InvalidSetpointID.
+            ID = uint.TryParse(xelement.Attribute(SetpointIDAttribute)?.Value, out uint id) ? id : InvalidSetpointID;
             // Only the exact value 1 means used; a missing or any other value means not used.
             IsUsed = int.TryParse(xelement.Attribute(IsUsedAttribute)?.Value, out int isUsed) && isUsed == 1;
             GroupName = xelement.Attribute(GroupRefAttribute)?.Value;

@@ -23,10 +23,10 @@ namespace Tumbleweed.ViewModels
             new ObservableCollection<string>();
 
         /// <summary>
-        /// Lookups return this object instead of null when nothing matches. Its -1 index and ID
-        /// equal the Invalid constants.
+        /// Lookups return this object instead of null when nothing matches. Its index and ID are
+        /// the Invalid constants.
         /// </summary>
-        public static Signal DefaultSignal { get; private set; } = new Signal(-1, typeof(object), DefaultSignalName, -1);
+        public static Signal DefaultSignal { get; private set; } = new Signal(Signal.InvalidElementIndex, typeof(object), DefaultSignalName, Signal.InvalidSignalID);
 
         public const string DefaultSignalName = "";
 

@@ -183,20 +183,19 @@ namespace Tumbleweed.ViewModels
                 }
             }
 
-            // This variable is reused for the italic and underline attributes.
-            xIsBold = xelement.Attribute(IsItalicAttributeName);
-            if (xIsBold != null)
+            XAttribute xIsItalic = xelement.Attribute(IsItalicAttributeName);
+            if (xIsItalic != null)
             {
-                if (bool.TryParse(xIsBold.Value, out bool parsedIsItalic))
+                if (bool.TryParse(xIsItalic.Value, out bool parsedIsItalic))
                 {
                     IsItalic = parsedIsItalic;
                 }
             }
 
-            xIsBold = xelement.Attribute(IsUnderlineAttributeName);
-            if (xIsBold != null)
+            XAttribute xIsUnderline = xelement.Attribute(IsUnderlineAttributeName);
+            if (xIsUnderline != null)
             {
-                if (bool.TryParse(xIsBold.Value, out bool parsedIsUnderline))
+                if (bool.TryParse(xIsUnderline.Value, out bool parsedIsUnderline))
                 {
                     IsUnderline = parsedIsUnderline;
                 }

@@ -25,7 +25,7 @@ namespace Tumbleweed.ViewModels
         /// Called again whenever the item set must be rebuilt, so implementations must clear the
         /// collection before adding.
         /// </summary>
-        public abstract void UpdateItems(DeviceViewModel DeviceVM);
+        public abstract void UpdateItems(DeviceViewModel deviceVM);
 
         bool isExpanded;
         public bool IsExpanded
