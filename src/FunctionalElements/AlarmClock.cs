@@ -85,11 +85,11 @@ namespace Tumbleweed.FunctionalElements
         private static readonly string StartTimePointAttributeName = "StartTimePoint";
         private static readonly string EndTimePointAttributeName = "EndTimePoint";
 
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
-            base.CopyTo(obj);
-            ((AlarmClock)obj).StartTimePoint = new TimeSpan(this.StartTimePoint.Ticks);
-            ((AlarmClock)obj).EndTimePoint = new TimeSpan(this.EndTimePoint.Ticks);
+            base.CopyTo(target);
+            ((AlarmClock)target).StartTimePoint = new TimeSpan(this.StartTimePoint.Ticks);
+            ((AlarmClock)target).EndTimePoint = new TimeSpan(this.EndTimePoint.Ticks);
         }
 
         public override XElement ToXElement(XElement xelement)

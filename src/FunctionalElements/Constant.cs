@@ -35,10 +35,10 @@ namespace Tumbleweed.FunctionalElements
         }
 
         #region XML Сериализация
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
-            base.CopyTo(obj);
-            ((Constant)obj).Value = Value;
+            base.CopyTo(target);
+            ((Constant)target).Value = Value;
         }
         #endregion
     }

@@ -28,10 +28,10 @@ namespace Tumbleweed.FunctionalElements
         {
         }
 
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
-            base.CopyTo(obj);
-            ((Flipflop) obj).InitialState = InitialState;
+            base.CopyTo(target);
+            ((Flipflop) target).InitialState = InitialState;
         }
 
         public override XElement ToXElement(XElement xelement)

@@ -128,16 +128,16 @@ namespace Tumbleweed.FunctionalElements
             IndexForBytecode = InvalidIndexForBytecode;
         }
 
-        public virtual void CopyTo(FunctionalElement obj)
+        public virtual void CopyTo(FunctionalElement target)
         {
-            obj.Name = string.Copy(Name);
+            target.Name = string.Copy(Name);
             if (Notes == null)
             {
-                obj.Notes = null;
+                target.Notes = null;
             }
             else
             {
-                obj.Notes = string.Copy(Notes);
+                target.Notes = string.Copy(Notes);
             }
         }
 

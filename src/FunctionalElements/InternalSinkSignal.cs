@@ -117,14 +117,14 @@ namespace Tumbleweed.FunctionalElements
 
         public bool IsAssociated => AssociatedInputs.Any();
 
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
             // The copy receives a list of its own with the same linked inputs, so a link made or
             // removed on one object leaves the other's list as it was.
-            base.CopyTo(obj);
-            ((InternalSinkSignal)obj).NumberOfInternalOutput = numberOfInternalOutput;
-            ((InternalSinkSignal)obj).NumberOfDiagram = numberOfDiagram;
-            ((InternalSinkSignal)obj).AssociatedInputs = new List<InternalSourceSignal>(AssociatedInputs);
+            base.CopyTo(target);
+            ((InternalSinkSignal)target).NumberOfInternalOutput = numberOfInternalOutput;
+            ((InternalSinkSignal)target).NumberOfDiagram = numberOfDiagram;
+            ((InternalSinkSignal)target).AssociatedInputs = new List<InternalSourceSignal>(AssociatedInputs);
         }
 
         public override XElement ToXElement(XElement xelement)
@@ -153,7 +153,7 @@ namespace Tumbleweed.FunctionalElements
 
             // Set to -1 after loading, so a bytecode index has to be assigned again before
             // compiling.
-            IndexForBytecode = -1;
+            IndexForBytecode = InvalidIndexForBytecode;
         }
     }
 }

@@ -68,12 +68,12 @@ namespace Tumbleweed.FunctionalElements
 
         public bool IsAssociated => associatedOutput != null;
 
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
             // Copies only the reference, without adding the copy to the output's AssociatedInputs
             // list.
-            base.CopyTo(obj);
-            ((InternalSourceSignal)obj).AssociatedOutput = associatedOutput;
+            base.CopyTo(target);
+            ((InternalSourceSignal)target).AssociatedOutput = associatedOutput;
         }
 
         public override XElement ToXElement(XElement xelement)
@@ -101,7 +101,7 @@ namespace Tumbleweed.FunctionalElements
                 associatedOutputGuid = new Guid(xAttr.Value);
             }
             // Forces a fresh bytecode index after loading, the same as for InternalSinkSignal.
-            IndexForBytecode = -1;
+            IndexForBytecode = InvalidIndexForBytecode;
         }
     }
 }

@@ -51,10 +51,10 @@ namespace Tumbleweed.FunctionalElements
             base(parent)
         { }
 
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
-            base.CopyTo(obj);
-            ((LogicElement)obj).IsInverseOutput = IsInverseOutput;
+            base.CopyTo(target);
+            ((LogicElement)target).IsInverseOutput = IsInverseOutput;
         }
 
         public override XElement ToXElement(XElement xelement)

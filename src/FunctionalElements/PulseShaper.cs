@@ -48,11 +48,11 @@ namespace Tumbleweed.FunctionalElements
             base(parent)
         { }
 
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
             // Only PulseDurationMs is copied; the counter starts fresh in the copy.
-            base.CopyTo(obj);
-            ((PulseShaper)obj).PulseDurationMs = PulseDurationMs;
+            base.CopyTo(target);
+            ((PulseShaper)target).PulseDurationMs = PulseDurationMs;
         }
 
         public override void ToBytecode(Helpers.Bytecode bytecode, IList<FunctionArgument> functionArguments)

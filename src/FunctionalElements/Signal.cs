@@ -79,10 +79,10 @@ namespace Tumbleweed.FunctionalElements
             {
                 int id = int.Parse(xed.Value);
 
-                SignalListViewModel.Signal Tmp = SignalListViewModel.GetSignalByTypeAndID(id, GetType());
+                SignalListViewModel.Signal signal = SignalListViewModel.GetSignalByTypeAndID(id, GetType());
                 // If no signal of this type has the ID, the raw ID is kept as the index; otherwise
                 // the signal's current element index is used.
-                ElementIndex = (Tmp == SignalListViewModel.DefaultSignal) ? id : Tmp.ElementIndex;
+                ElementIndex = (signal == SignalListViewModel.DefaultSignal) ? id : signal.ElementIndex;
             }
         }
     }

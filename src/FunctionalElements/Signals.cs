@@ -50,13 +50,13 @@ namespace Tumbleweed.FunctionalElements
         }
 
         /// <summary>
-        /// obj must be a SubsystemSourceSignal, or the cast throws InvalidCastException after the
+        /// target must be a SubsystemSourceSignal, or the cast throws InvalidCastException after the
         /// base copy has already run.
         /// </summary>
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
-            base.CopyTo(obj);
-            ((SubsystemSourceSignal)obj).NumberOfInput = numberOfInput;
+            base.CopyTo(target);
+            ((SubsystemSourceSignal)target).NumberOfInput = numberOfInput;
         }
 
         public override XElement ToXElement(XElement xelement)
@@ -73,9 +73,9 @@ namespace Tumbleweed.FunctionalElements
             base.FromXElement(xelement);
             // A missing attribute keeps the current number. A non-integer value makes int.Parse
             // throw FormatException after the base fields are already loaded.
-            if (xelement.Attribute(AttributeNameForNumberOfInput) is XAttribute xa1)
+            if (xelement.Attribute(AttributeNameForNumberOfInput) is XAttribute attribute)
             {
-                NumberOfInput = int.Parse(xa1.Value);
+                NumberOfInput = int.Parse(attribute.Value);
             }
         }
     }
@@ -126,12 +126,12 @@ namespace Tumbleweed.FunctionalElements
         }
 
         /// <summary>
-        /// obj must be a SubsystemSinkSignal, or the cast throws after the base copy has run.
+        /// target must be a SubsystemSinkSignal, or the cast throws after the base copy has run.
         /// </summary>
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
-            base.CopyTo(obj);
-            ((SubsystemSinkSignal)obj).NumberOfOutput = numberOfOutput;
+            base.CopyTo(target);
+            ((SubsystemSinkSignal)target).NumberOfOutput = numberOfOutput;
         }
 
         public override XElement ToXElement(XElement xelement)
@@ -146,9 +146,9 @@ namespace Tumbleweed.FunctionalElements
             base.FromXElement(xelement);
             // A missing OutputNo keeps the current number. Non-integer text throws
             // FormatException.
-            if (xelement.Attribute(AttributeNameForNumberOfOutput) is XAttribute xa1)
+            if (xelement.Attribute(AttributeNameForNumberOfOutput) is XAttribute attribute)
             {
-                NumberOfOutput = int.Parse(xa1.Value);
+                NumberOfOutput = int.Parse(attribute.Value);
             }
         }
     }

@@ -75,10 +75,10 @@ namespace Tumbleweed.FunctionalElements
             base(parent)
         { }
 
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
-            base.CopyTo(obj);
-            ((SinkSignal)obj).IsUsedOutsideDiagram = IsUsedOutsideDiagram;
+            base.CopyTo(target);
+            ((SinkSignal)target).IsUsedOutsideDiagram = IsUsedOutsideDiagram;
         }
 
         public override XElement ToXElement(XElement xelement)
@@ -119,13 +119,13 @@ namespace Tumbleweed.FunctionalElements
         public override void ToBytecode(Helpers.Bytecode bytecode, IList<FunctionArgument> functionArguments)
         {
             // The start offset is kept so the debug log shows only this element's bytes.
-            int posCount = bytecode.Size;
+            int startOffset = bytecode.Size;
             base.ToBytecode(bytecode, functionArguments);
             // Argument 0 goes before the signal ID; an empty argument list throws.
             bytecode.Add(functionArguments[0]);
             bytecode.Add(SignalIDForConfig);
 
-            Log.Logger.Debug(bytecode.ToString(posCount, bytecode.Size - posCount));
+            Log.Logger.Debug(bytecode.ToString(startOffset, bytecode.Size - startOffset));
         }
     }
 }

@@ -17,11 +17,11 @@ namespace Tumbleweed.FunctionalElements
         public override void ToBytecode(Helpers.Bytecode bytecode, IList<FunctionArgument> functionArguments)
         {
             // The start offset is kept so the debug log shows only the bytes this element added.
-            int posCount = bytecode.Size;
+            int startOffset = bytecode.Size;
             base.ToBytecode(bytecode, functionArguments);
             bytecode.Add(SignalListViewModel.GetSignalByElementIndex(ElementIndex).SignalID);
 
-            Log.Logger.Debug(bytecode.ToString(posCount, bytecode.Size - posCount));
+            Log.Logger.Debug(bytecode.ToString(startOffset, bytecode.Size - startOffset));
         }
     }
 }

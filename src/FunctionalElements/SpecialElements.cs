@@ -67,9 +67,9 @@ namespace Tumbleweed.FunctionalElements
             base.FromXElement(xelement);
             // Without the attribute the flag stays as it was, false for a new object. Any text
             // other than true or false throws FormatException.
-            if (xelement.Attribute(IsConditionalAttributeName) is XAttribute xa1)
+            if (xelement.Attribute(IsConditionalAttributeName) is XAttribute attribute)
             {
-                IsConditional = bool.Parse(xa1.Value);
+                IsConditional = bool.Parse(attribute.Value);
             }
         }
     }
@@ -121,12 +121,12 @@ namespace Tumbleweed.FunctionalElements
         {
         }
 
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
-            // obj must be a ConditionalElement, or the cast throws. string.Copy gives the target
+            // target must be a ConditionalElement, or the cast throws. string.Copy gives the target
             // its own string instance.
-            base.CopyTo(obj);
-            ((ConditionalElement)obj).Expression = string.Copy(Expression);
+            base.CopyTo(target);
+            ((ConditionalElement)target).Expression = string.Copy(Expression);
         }
 
         public override XElement ToXElement(XElement xelement)
@@ -141,9 +141,9 @@ namespace Tumbleweed.FunctionalElements
             base.FromXElement(xelement);
             // A missing attribute leaves the expression unchanged. An empty attribute sets it to
             // empty.
-            if (xelement.Attribute(ExpressionAttributeName) is XAttribute xa1)
+            if (xelement.Attribute(ExpressionAttributeName) is XAttribute attribute)
             {
-                Expression = xa1.Value;
+                Expression = attribute.Value;
             }
         }
     }

@@ -47,7 +47,7 @@ namespace Tumbleweed.FunctionalElements
             base.ToBytecode(bytecode, functionArguments);
             bytecode.Add(functionArguments[0]);
             bytecode.Add(functionArguments[1]);
-            bytecode.Add((int)0); // результат
+            bytecode.Add(0); // результат
         }
     }
 }

@@ -60,11 +60,11 @@ namespace Tumbleweed.FunctionalElements
             switchType = SwitchType.Unknown;
         }
 
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
-            base.CopyTo(obj);
-            ((Switch)obj).SetpointID = SetpointID;
-            ((Switch)obj).SwitchType = SwitchType;
+            base.CopyTo(target);
+            ((Switch)target).SetpointID = SetpointID;
+            ((Switch)target).SwitchType = SwitchType;
         }
 
         public override XElement ToXElement(XElement xelement)

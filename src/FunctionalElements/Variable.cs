@@ -161,12 +161,12 @@ namespace Tumbleweed.FunctionalElements
         }
 
         #region ------ XML Сериализация ------
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
-            base.CopyTo(obj);
-            ((Variable)obj).References = new ObservableCollection<VariableValue>(this.References);
-            ((Variable)obj).Value = Value;
-            ((Variable)obj).InitialValue = InitialValue;
+            base.CopyTo(target);
+            ((Variable)target).References = new ObservableCollection<VariableValue>(this.References);
+            ((Variable)target).Value = Value;
+            ((Variable)target).InitialValue = InitialValue;
         }
 
         public override XElement ToXElement(XElement xelement)

@@ -42,10 +42,10 @@ namespace Tumbleweed.FunctionalElements
         }
 
         #region XML Сериализация
-        public override void CopyTo(FunctionalElement obj)
+        public override void CopyTo(FunctionalElement target)
         {
-            base.CopyTo(obj);
-            ((VariableValue)obj).ReferencedVariable = ReferencedVariable;
+            base.CopyTo(target);
+            ((VariableValue)target).ReferencedVariable = ReferencedVariable;
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Tumbleweed.Helpers
         /// InsertHeading copies this array's contents, so writing into it would change the hash
         /// area of every later program.
         /// </summary>
-        public readonly static byte[] EmptyBytecodeHash = new byte[16];
+        public readonly static byte[] EmptyBytecodeHash = new byte[SizeOfBytecodeHash];
 
         private readonly List<byte> bytecodeBytes = new List<byte>();
         private readonly IList<bool> arrayOfBoolVariables = new List<bool>();
@@ -37,7 +37,7 @@ namespace Tumbleweed.Helpers
         /// This equals SizeOfHeading because the hash area follows the heading directly, so the
         /// body starts at 20 + 16 = 36.
         /// </summary>
-        public const int OffsetOfBytecodeHash = 20;
+        public const int OffsetOfBytecodeHash = SizeOfHeading;
         public const int SizeOfBytecodeHash = 16;
 
         /// <summary>
@@ -307,8 +307,7 @@ namespace Tumbleweed.Helpers
 
         public void Add(byte value)
         {
-            byte[] values = new byte[] { value };
-            Add(values);
+            Add(new byte[] { value });
         }
 
         /// <summary>
@@ -356,7 +355,7 @@ namespace Tumbleweed.Helpers
 
         public void AddElementIndexForBytecode(int id)
         {
-            Add((int)id);
+            Add(id);
         }
 
         /// <summary>

@@ -344,24 +344,24 @@ namespace Tumbleweed.Helpers
                         }
                     }
                 }
-                catch (DiagramViewModel.Exception connectionExceptionEx)
+                catch (DiagramViewModel.Exception checkException)
                 {
                     // Each exception here carries the failing item first, so it is taken as the
                     // element to flag.
-                    var item1 = connectionExceptionEx.DiagramItems.FirstOrDefault() as DiagramFunctionalElementViewModel;
+                    var failedItem = checkException.DiagramItems.FirstOrDefault() as DiagramFunctionalElementViewModel;
                     
-                    Log.Logger.Debug($"Compile(): error \"{connectionExceptionEx.Message}\"" + 
-                        $" in item with Name={((FunctionalElement)item1.Attributes).Name}, " +
-                        $"Index={((FunctionalElement)item1.Attributes).IndexForBytecode}");
+                    Log.Logger.Debug($"Compile(): error \"{checkException.Message}\"" + 
+                        $" in item with Name={((FunctionalElement)failedItem.Attributes).Name}, " +
+                        $"Index={((FunctionalElement)failedItem.Attributes).IndexForBytecode}");
                     
                     // With no error list, the first failing element aborts the compile.
                     if (errorList == null)
                     {
-                        throw connectionExceptionEx;
+                        throw checkException;
                     }
 
-                    item1.IsInvalid = true;
-                    errorList.Add(connectionExceptionEx);
+                    failedItem.IsInvalid = true;
+                    errorList.Add(checkException);
                 }
             }
 
@@ -412,7 +412,7 @@ namespace Tumbleweed.Helpers
             { 
                 // The element count is written after the variable section, and it precedes the
                 // function calls.
-                uint indexOfFirstAdd = (uint)orderedItems.Count();
+                uint numberOfElements = (uint)orderedItems.Count();
 
 
 
@@ -458,7 +458,7 @@ namespace Tumbleweed.Helpers
                 // function calls that use them.
                 bytecode.AddVariables();
 
-                bytecode.Add(indexOfFirstAdd);
+                bytecode.Add(numberOfElements);
               
                 foreach (DiagramFunctionalElementViewModel item in orderedItems)
                 {

@@ -5,7 +5,7 @@ namespace Tumbleweed.Helpers
 {
     public static class DotNetVersion
     {
-        private static readonly Dictionary<int, int> dictionary = new Dictionary<int, int>()
+        private static readonly Dictionary<int, int> minimumReleaseByVersion = new Dictionary<int, int>()
         {
             {450,378389},
             {451,378675},
@@ -30,10 +30,10 @@ namespace Tumbleweed.Helpers
             using RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full");
 
             if (key != null && 
-                int.TryParse(key.GetValue("Release").ToString(), out int intResult) &&
-                dictionary.TryGetValue(major * 100 + middle * 10 + minor, out int intToCompare))
+                int.TryParse(key.GetValue("Release").ToString(), out int release) &&
+                minimumReleaseByVersion.TryGetValue(major * 100 + middle * 10 + minor, out int minimumRelease))
             {
-                ret = intResult >= intToCompare;
+                ret = release >= minimumRelease;
             }
 
             return ret;

@@ -82,19 +82,19 @@ namespace Tumbleweed.Helpers
         private static void Executed(object sender, ExecutedRoutedEventArgs args)
         {
             // The search starts at OriginalSource, not at sender.
-            DependencyObject obj = args.OriginalSource as DependencyObject;
-            string filename = FindFilename(obj);
+            DependencyObject source = args.OriginalSource as DependencyObject;
+            string filename = FindFilename(source);
             if (!string.IsNullOrEmpty(filename))
             {
                 // The topic is read only from the original source and not searched on ancestors,
                 // so it can be null while the filename comes from a parent.
-                string topic = GetTopic(obj);
+                string topic = GetTopic(source);
                 Log.Logger.Debug("Help: filename=\"" + filename + "\", topic=\"" + topic + "\"");
                 System.Windows.Forms.Help.ShowHelp(null, filename, HelpNavigator.Topic, topic);
             }
         }
         
-        private static string FindFilename(DependencyObject sender)
+        private static string FindFilename(DependencyObject element)
         {
             string filename = null;
 
@@ -105,14 +105,14 @@ namespace Tumbleweed.Helpers
             // Arbitrary recursion count here: walking up the visual tree should
             // never recurse deeper than it is physically possible, which is in
             // the tens, at most. We just recurse up the tree until we can show some help.
-            if (recursionCount <= recursionLimit && null != sender)
+            if (recursionCount <= recursionLimit && null != element)
             {
-                filename = GetFilename(sender);
+                filename = GetFilename(element);
                 if (string.IsNullOrEmpty(filename))
                 {
                     // Not found here, so ask the visual parent (the logical one for a content
                     // element such as a Hyperlink); a null parent at the root ends the search.
-                    filename = FindFilename(sender is Visual ? VisualTreeHelper.GetParent(sender) : LogicalTreeHelper.GetParent(sender));
+                    filename = FindFilename(element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element));
                 }
             }
 

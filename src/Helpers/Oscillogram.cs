@@ -425,9 +425,9 @@ namespace Tumbleweed.Helpers
         public const Int16 LARGEST_NEGATIVE_BINARY = -32768;
         public const Int32 LARGEST_NEGATIVE_BINARY32 = -2147483648;
         /// <summary>
-        /// -1F times positive infinity is negative infinity, the lowest float32 value.
+        /// Negative infinity, the lowest float32 value.
         /// </summary>
-        public const float LARGEST_NEGATIVE_FLOAT32 = -1F * float.PositiveInfinity;
+        public const float LARGEST_NEGATIVE_FLOAT32 = float.NegativeInfinity;
 
         public const int MIN_LENGTH_OF_STATION_NAME = 0;
         public const int MAX_LENGTH_OF_STATION_NAME = 64;
@@ -938,11 +938,10 @@ namespace Tumbleweed.Helpers
                 stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0:G7},", sampleRateInfo.SampleRate);
 
                 // Store the byte offset of the last sample number in the output argument
-                byte[] buffer_ = System.Text.Encoding.UTF8.GetBytes(stringBuilder.ToString());
                 // This is a byte offset into the UTF-8 output, not a character offset, so names
                 // with multi-byte characters are counted correctly. Each interval overwrites it,
                 // so only the last interval's position survives. With no intervals it stays 0.
-                offsetOfLastSampleNumber = buffer_.Length;
+                offsetOfLastSampleNumber = System.Text.Encoding.UTF8.GetBytes(stringBuilder.ToString()).Length;
 
                 // The number is padded to a fixed width of nine characters, e.g. 500 becomes six
                 // spaces then 500. The value can then be overwritten in place at the stored offset

@@ -238,9 +238,9 @@ namespace Tumbleweed.Models
                 project = projectViewModel.PrepareProjectForSaving(ignoreCompileErrors);
                 HasUnsavedChanges = false;
             }
-            catch (Exception msg)
+            catch (Exception ex)
             {
-                throw new CompilerError(msg.Message);
+                throw new CompilerError(ex.Message);
             }
 
             return project;

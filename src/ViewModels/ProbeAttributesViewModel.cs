@@ -43,9 +43,9 @@ namespace Tumbleweed.ViewModels
 
         #region Public methods
 
-        public virtual void CopyTo(FunctionalElement obj)
+        public virtual void CopyTo(FunctionalElement target)
         {
-            obj.Name = string.Copy(Name);
+            target.Name = string.Copy(Name);
         }
 
         #endregion
