@@ -387,13 +387,12 @@ namespace Tumbleweed.Controls
 
             // Raise a mouse wheel up event and then undo it with a mouse wheel down event
 
-            MouseWheelEventArgs wheelEvent = new MouseWheelEventArgs(Mouse.PrimaryDevice, 0, 120);
-            // RoutedEvent must be set before raising. 120 is one wheel notch, so the +120 and -120
-            // events cancel out.
+            MouseWheelEventArgs wheelEvent = new MouseWheelEventArgs(Mouse.PrimaryDevice, 0, Mouse.MouseWheelDeltaForOneLine);
+            // RoutedEvent must be set before raising. The notch up and the notch down cancel out.
             wheelEvent.RoutedEvent = MouseWheelEvent;
             DiagramEditorZoomBox.EditorCanvas.RaiseEvent(wheelEvent);
 
-            wheelEvent = new MouseWheelEventArgs(Mouse.PrimaryDevice, 0, -120);
+            wheelEvent = new MouseWheelEventArgs(Mouse.PrimaryDevice, 0, -Mouse.MouseWheelDeltaForOneLine);
             wheelEvent.RoutedEvent = MouseWheelEvent;
             DiagramEditorZoomBox.EditorCanvas.RaiseEvent(wheelEvent);
             

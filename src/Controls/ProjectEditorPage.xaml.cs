@@ -254,7 +254,6 @@ namespace Tumbleweed.Controls
                     }
                     else if (export.FilterIndex == 2) // Export to XPS
                     {
-                        string destinationFolder = Path.GetDirectoryName(export.FileName);
                         using (Package package = Package.Open(export.FileName, FileMode.Create))
                         {
                             XpsDocument doc = new XpsDocument(package);

@@ -41,19 +41,19 @@ namespace Tumbleweed.Controls
 
         private static void OnTabPanelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            TabsMonoLinePlacement obj = (TabsMonoLinePlacement)d;
-            if (obj.privateTabPanel != null)
+            TabsMonoLinePlacement placement = (TabsMonoLinePlacement)d;
+            if (placement.privateTabPanel != null)
             {
-                obj.RemoveVisualChild(obj.privateTabPanel);
-                obj.RemoveLogicalChild(obj.privateTabPanel);
+                placement.RemoveVisualChild(placement.privateTabPanel);
+                placement.RemoveLogicalChild(placement.privateTabPanel);
             }
-            obj.privateTabPanel = (TabPanel)e.NewValue;
-            if (obj.privateTabPanel != null)
+            placement.privateTabPanel = (TabPanel)e.NewValue;
+            if (placement.privateTabPanel != null)
             {
-                obj.AddLogicalChild(obj.privateTabPanel);
-                obj.AddVisualChild(obj.privateTabPanel);
+                placement.AddLogicalChild(placement.privateTabPanel);
+                placement.AddVisualChild(placement.privateTabPanel);
             }
-            obj.InvalidateMeasure();
+            placement.InvalidateMeasure();
         }
 
         #endregion
@@ -189,7 +189,6 @@ namespace Tumbleweed.Controls
                 return;
             }
 
-            _ = placement.privateParentTabControl.TabStripPlacement;
             var transform = placement.selectedTabItem.TransformToAncestor(placement.privateTabPanel);
             var pStart = transform.Transform(new Point(0, 0));
             var p1 = pStart;
@@ -311,10 +310,9 @@ namespace Tumbleweed.Controls
             }
 
             privateTabPanel.Measure(infinity);
-            Size panelSize;
-            privateTabPanelMeasureSize = panelSize = privateTabPanel.DesiredSize;
+            privateTabPanelMeasureSize = privateTabPanel.DesiredSize;
 
-            Size size = panelSize;
+            Size size = privateTabPanelMeasureSize;
             bool isVB = false;
             if (size.Width > constraint.Width)
             {

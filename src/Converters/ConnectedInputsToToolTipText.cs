@@ -22,8 +22,8 @@ namespace Tumbleweed.Converters {
 
             var inputCollection = values[0] as List<InternalSourceSignal>;
             if (inputCollection != null) {
-                var inputSignal = values[1] as InternalSinkSignal;
-                if ((inputSignal != null) && (inputCollection.Count != 0)) {
+                var sinkSignal = values[1] as InternalSinkSignal;
+                if ((sinkSignal != null) && (inputCollection.Count != 0)) {
                     // Sorts a copy so the bound list keeps its order.
                     List<InternalSourceSignal> listOfInputs = new List<InternalSourceSignal>(inputCollection);
                     List<int> savedSchemeNumbers = new List<int>();
@@ -31,7 +31,7 @@ namespace Tumbleweed.Converters {
                     // printed per diagram number.
                     listOfInputs.Sort(CompareInternalSourceSignalsByDiagramNumber);
 
-                    result = string.Format("{0}.{1}. {2}\nИспользуется в схемах:", inputSignal.NumberOfDiagram, inputSignal.NumberOfInternalOutput, inputSignal.FullName);
+                    result = string.Format("{0}.{1}. {2}\nИспользуется в схемах:", sinkSignal.NumberOfDiagram, sinkSignal.NumberOfInternalOutput, sinkSignal.FullName);
 
                     foreach (InternalSourceSignal element in listOfInputs) {
                         // Deduplicates by number alone, so two diagrams with the same number but

@@ -20,8 +20,7 @@ namespace Tumbleweed.Converters {
             try {
                 // The parameter is parsed with the binding culture, so a decimal separator that
                 // differs from that culture changes or breaks the result.
-                Double result = (double)value * (Double.Parse((string)parameter, culture.NumberFormat) / 100);
-                return result;
+                return (double)value * (Double.Parse((string)parameter, culture.NumberFormat) / 100);
             } catch (Exception ex) {
                 // A bad or missing parameter shows an error box on every evaluation and then
                 // yields null.

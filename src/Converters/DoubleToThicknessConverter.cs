@@ -21,18 +21,18 @@ namespace Tumbleweed.Converters {
             var result = new Thickness(0, 0, 0, 0);
             double val = (Double)value;
             if ((string)parameter == "Left") {
-                result.Left = (Double)val;
+                result.Left = val;
             } else if ((string)parameter == "Top") {
-                result.Top = (Double)val;
+                result.Top = val;
             } else if ((string)parameter == "Right") {
-                result.Right = (Double)val;
+                result.Right = val;
             } else if ((string)parameter == "Bottom") {
-                result.Bottom = (Double)val;
+                result.Bottom = val;
             } else if ((string)parameter == "All") {
-                result.Left = (Double)val;
-                result.Top = (Double)val;
-                result.Right = (Double)val;
-                result.Bottom = (Double)val;
+                result.Left = val;
+                result.Top = val;
+                result.Right = val;
+                result.Bottom = val;
             }
 
             return result;

@@ -16,8 +16,7 @@ namespace Tumbleweed.Converters {
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
             // Widths below 25 give a negative result, which WPF rejects as a Width.
-            var result = (double)value - 25;
-            return result;
+            return (double)value - 25;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) {

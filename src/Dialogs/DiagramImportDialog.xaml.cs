@@ -53,7 +53,7 @@ namespace Tumbleweed.Dialogs
         public void PostInit()
         {
             _view = CollectionViewSource.GetDefaultView(ImportSignals) as ListCollectionView;
-            _view.CustomSort = new CustomerSorter();
+            _view.CustomSort = new ImportSignalSorter();
             if (_view.GroupDescriptions.Count == 0)
                 _view.GroupDescriptions.Add(new PropertyGroupDescription("SignalType"));
             lvSignals.ItemsSource = _view;
@@ -142,7 +142,7 @@ namespace Tumbleweed.Dialogs
         public static RoutedCommand SignalsExpandAll = new RoutedCommand();
         public static RoutedCommand SignalsCollapseAll = new RoutedCommand();
 
-        private void StackPanel_RequestBringIntoView(object sender, RequestBringIntoViewEventArgs e)
+        private void lvSignals_RequestBringIntoView(object sender, RequestBringIntoViewEventArgs e)
         {
             // Bring-into-view is allowed only during arrow-key navigation, so clicking an item
             // does not make the list jump.
@@ -166,7 +166,7 @@ namespace Tumbleweed.Dialogs
     /// Orders import signals by SignalID read as an integer, e.g. "9" before "10". A non-numeric
     /// SignalID throws FormatException.
     /// </summary>
-    public class CustomerSorter : System.Collections.IComparer
+    public class ImportSignalSorter : System.Collections.IComparer
     {
         public int Compare(object x, object y)
         {

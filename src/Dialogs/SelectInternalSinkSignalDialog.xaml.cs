@@ -51,8 +51,8 @@ namespace Tumbleweed.Dialogs
                     ICollectionView view = CollectionViewSource.GetDefaultView(signals);
                     // Matches either the full or the short name, case-insensitively; an empty
                     // filter keeps every signal.
-                    view.Filter = str => (str as InternalSinkSignal).FullName.ToLower().Contains(FilterTextBox.Text.ToLower()) ||
-                                         (str as InternalSinkSignal).ShortName.ToLower().Contains(FilterTextBox.Text.ToLower());
+                    view.Filter = item => (item as InternalSinkSignal).FullName.ToLower().Contains(FilterTextBox.Text.ToLower()) ||
+                                         (item as InternalSinkSignal).ShortName.ToLower().Contains(FilterTextBox.Text.ToLower());
 
                     // Sort keys and grouping are added only when the default view has none, so
                     // they are never duplicated.

@@ -34,7 +34,7 @@ namespace Tumbleweed.Dialogs
             view = CollectionViewSource.GetDefaultView(signalCollection);
             // Case-insensitive substring match on the signal name. The filter box also shows the
             // selected name, so selecting an item narrows the list to matching names.
-            view.Filter = str => { return (str as SignalListViewModel.Signal).Name.ToLower().Contains(tbFilter.Text.ToLower()); };
+            view.Filter = item => { return (item as SignalListViewModel.Signal).Name.ToLower().Contains(tbFilter.Text.ToLower()); };
             
             // Sorts by ElementIndex first; GroupName only breaks ties.
             if (view.SortDescriptions.Count == 0)
@@ -128,7 +128,7 @@ namespace Tumbleweed.Dialogs
             // nothing is selected.
             SelectedItem = (SignalListViewModel.Signal)((ListView)sender).SelectedItem;
         }
-        private void ToolBoxFilter_TextChanged(object sender, TextChangedEventArgs e)
+        private void TextBoxFilter_TextChanged(object sender, TextChangedEventArgs e)
         {
             view.Refresh();
         }
@@ -139,14 +139,14 @@ namespace Tumbleweed.Dialogs
             Close();
         }
 
-        private void ToolBoxFilter_GotFocus(object sender, RoutedEventArgs e)
+        private void TextBoxFilter_GotFocus(object sender, RoutedEventArgs e)
         {
             // Invokes the button's non-public OnClick through reflection to run its Expand All
             // command. This depends on that method existing.
             ExpandAll.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(ExpandAll, new object[] { });
         }
 
-        private void ToolBoxFilter_LostFocus(object sender, RoutedEventArgs e)
+        private void TextBoxFilter_LostFocus(object sender, RoutedEventArgs e)
         {
             // Groups collapse only when the filter box is left empty.
             if (tbFilter.Text.Length == 0)
@@ -156,7 +156,7 @@ namespace Tumbleweed.Dialogs
         /// <summary>
         /// Keeps groups expanded while typing so filtered matches stay visible.
         /// </summary>
-        private void ToolBoxFilter_KeyUp(object sender, KeyEventArgs e)
+        private void TextBoxFilter_KeyUp(object sender, KeyEventArgs e)
         {
             if (tbFilter.Text.Length > 0)
                 ExpandAll.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(ExpandAll, new object[] { });

@@ -54,7 +54,7 @@ namespace Tumbleweed.Dialogs
             view = CollectionViewSource.GetDefaultView(variables);
             // Case-insensitive substring match on Name that reads the text box on every refresh;
             // an empty filter matches every variable.
-            view.Filter = str => (str as Variable).Name.ToLower().Contains(FilterTextBox.Text.ToLower());
+            view.Filter = item => (item as Variable).Name.ToLower().Contains(FilterTextBox.Text.ToLower());
 
             // Guards against a duplicate Name sort if the default view already carries sort keys.
             if (view.SortDescriptions.Count == 0)
