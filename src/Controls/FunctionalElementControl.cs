@@ -5,8 +5,8 @@ using System.Windows.Media;
 namespace Tumbleweed.Controls
 {
     /// <summary>
-    /// This is the ContentControl that provides the graphical representation of a DiagramElement
-    /// within a DiagramControl.
+    /// This is the ContentControl that provides the graphical representation of a functional
+    /// element within a DiagramEditorControl.
     /// </summary>
     /// <seealso cref="System.Windows.Controls.ContentControl" />
     internal class FunctionalElementControl : ContentControl
